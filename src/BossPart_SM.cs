@@ -18,8 +18,8 @@ public class BossPart_SM : Drakkar.StateMachine<BossPart_SC>
 
     protected override void Setup_States()
     {
-        Set_Event(Drakkar.SM_MACHINE_EVENT.SM_FIRST_BOOT, FirstBoot);
-        Set_Event(Drakkar.SM_MACHINE_EVENT.SM_EXTERNAL_UPDATE, ExternalUpdate);
+        Set_Event(Drakkar.SM_MACHINE_EVENT.FIRST_BOOT, FirstBoot);
+        Set_Event(Drakkar.SM_MACHINE_EVENT.EXTERNAL_UPDATE, ExternalUpdate);
         Register_Msg("hit", MSG_Hit);
         Register_Msg("Frozen", () =>
         {

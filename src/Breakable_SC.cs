@@ -68,10 +68,10 @@ public class Breakable_SM : Drakkar.StateMachine<Breakable_SC>
     protected override void Setup_States()
     {
         Register_Msg("hit", MSG_Hit);
-        Set_Event(Drakkar.SM_MACHINE_EVENT.SM_EXTERNAL_UPDATE, ExternalUpdate);
+        Set_Event(Drakkar.SM_MACHINE_EVENT.EXTERNAL_UPDATE, ExternalUpdate);
 
         Edit_State((byte) STATES.INIT);
-        Set_State_Event(Drakkar.SM_STATE_EVENT.SM_STATE_ENTER, Init_StateEnter);
+        Set_State_Event(Drakkar.SM_STATE_EVENT.ENTER, Init_StateEnter);
     }
 
     private void MSG_Hit()

@@ -40,7 +40,7 @@ public class Camera_SM : StateMachine<Camera_SC>
 	{
 		/*******************/
 		Edit_State((byte)STATES.INIT);
-		Set_State_Event(Drakkar.SM_STATE_EVENT.ON_ENTER, Init_StateEnter);
+		Set_State_Event(Drakkar.SM_STATE_EVENT.ENTER, Init_StateEnter);
 
         // Messages are registered while INIT is being edited; the follow-style modes are ignored
         // while DrakkarTime.Pause is set, the rest switch even when paused.
@@ -60,48 +60,48 @@ public class Camera_SM : StateMachine<Camera_SC>
         Register_Msg("LastMode", () => { if (!DrakkarTime.Pause) Change_State(sc.LastMode); });
         /*******************/		
 		Edit_State((byte)(STATES.FOLLOW_CHARLIE));
-		Set_State_Event(Drakkar.SM_STATE_EVENT.ON_UPDATE, FollowCharlie_StateUpdate);
+		Set_State_Event(Drakkar.SM_STATE_EVENT.UPDATE, FollowCharlie_StateUpdate);
 		
 		/*******************/
 		Edit_State((byte)(STATES.FOLLOW_CHARLIE_VERTICAL));
-		Set_State_Event(Drakkar.SM_STATE_EVENT.ON_UPDATE, FollowCharlieVertical_StateUpdate);
+		Set_State_Event(Drakkar.SM_STATE_EVENT.UPDATE, FollowCharlieVertical_StateUpdate);
 		
 		/*******************/
 		Edit_State((byte)(STATES.FOLLOW_CHARLIE_CUSTOM));
-		Set_State_Event(Drakkar.SM_STATE_EVENT.ON_ENTER, FollowCharlieCustom_StateEnter);
-		Set_State_Event(Drakkar.SM_STATE_EVENT.ON_UPDATE, FollowCharlieCustom_StateUpdate);
-		Set_State_Event(Drakkar.SM_STATE_EVENT.ON_EXIT, FollowCharlieCustom_StateExit);
+		Set_State_Event(Drakkar.SM_STATE_EVENT.ENTER, FollowCharlieCustom_StateEnter);
+		Set_State_Event(Drakkar.SM_STATE_EVENT.UPDATE, FollowCharlieCustom_StateUpdate);
+		Set_State_Event(Drakkar.SM_STATE_EVENT.EXIT, FollowCharlieCustom_StateExit);
 
         /*******************/
         Edit_State((byte)(STATES.FOLLOW_CHARLIE_CORPSE));
-        Set_State_Event(Drakkar.SM_STATE_EVENT.ON_ENTER, FollowCharlieCorpse_StateEnter);
-        Set_State_Event(Drakkar.SM_STATE_EVENT.ON_UPDATE, FollowCharlieCorpse_StateUpdate);
+        Set_State_Event(Drakkar.SM_STATE_EVENT.ENTER, FollowCharlieCorpse_StateEnter);
+        Set_State_Event(Drakkar.SM_STATE_EVENT.UPDATE, FollowCharlieCorpse_StateUpdate);
 
         /*******************/
         Edit_State((byte)(STATES.LOOK_AT_THIS));
-		Set_State_Event(Drakkar.SM_STATE_EVENT.ON_ENTER, LookAtThis_StateEnter);
+		Set_State_Event(Drakkar.SM_STATE_EVENT.ENTER, LookAtThis_StateEnter);
 		
 		/*******************/
 		Edit_State((byte)(STATES.SNAP_TO_THIS));
-		Set_State_Event(Drakkar.SM_STATE_EVENT.ON_ENTER, SnapToThis_StateEnter);
+		Set_State_Event(Drakkar.SM_STATE_EVENT.ENTER, SnapToThis_StateEnter);
 		
 		/*******************/
 		Edit_State((byte)(STATES.BACK_TO_CHARLIE));
-		Set_State_Event(Drakkar.SM_STATE_EVENT.ON_ENTER, BackToCharlie_StateEnter);
+		Set_State_Event(Drakkar.SM_STATE_EVENT.ENTER, BackToCharlie_StateEnter);
 		
 		/*******************/
 		Edit_State((byte)(STATES.STOP));
-		Set_State_Event(Drakkar.SM_STATE_EVENT.ON_UPDATE, StopView_StateUpdate);
-		Set_State_Event(Drakkar.SM_STATE_EVENT.ON_EXIT, StopView_StateExit);
+		Set_State_Event(Drakkar.SM_STATE_EVENT.UPDATE, StopView_StateUpdate);
+		Set_State_Event(Drakkar.SM_STATE_EVENT.EXIT, StopView_StateExit);
 		
 		/*******************/
 		Edit_State((byte)(STATES.BACKWARD));
-		Set_State_Event(Drakkar.SM_STATE_EVENT.ON_UPDATE, Backward_StateUpdate);
+		Set_State_Event(Drakkar.SM_STATE_EVENT.UPDATE, Backward_StateUpdate);
 		
 		/*******************/
 		Edit_State((byte)(STATES.PIVOT));
-		Set_State_Event(Drakkar.SM_STATE_EVENT.ON_ENTER, Pivot_StateEnter);
-		Set_State_Event(Drakkar.SM_STATE_EVENT.ON_EXIT, Pivot_StateExit);
+		Set_State_Event(Drakkar.SM_STATE_EVENT.ENTER, Pivot_StateEnter);
+		Set_State_Event(Drakkar.SM_STATE_EVENT.EXIT, Pivot_StateExit);
 	}
 	
 	/// <summary>

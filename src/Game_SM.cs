@@ -26,8 +26,8 @@ public class Game_SM : StateMachine<Game_SC> {
 	
 	protected override void Setup_States() {
 		//INIT STATE
-		Set_Event(SM_MACHINE_EVENT.ENTER,  FirstBoot);
-		Set_Event(SM_MACHINE_EVENT.UPDATE,  ExternalUpdate);
+		Set_Event(SM_MACHINE_EVENT.FIRST_BOOT,  FirstBoot);
+		Set_Event(SM_MACHINE_EVENT.EXTERNAL_UPDATE,  ExternalUpdate);
 
 		//MSGS
 

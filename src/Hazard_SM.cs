@@ -29,19 +29,19 @@ public class Hazard_SM : StateMachine<Hazard_SC>
 
         Register_Msg("revert", delegate
         {
-            // Forces a re-entry of the current state, so its ON_ENTER handler plays the animation
+            // Forces a re-entry of the current state, so its ENTER handler plays the animation
             // and sound again.
             Force_Change_State(sc.current_state);
         });
 
         Edit_State((int)STATES.SLEEP);
-        Set_State_Event(SM_STATE_EVENT.ON_ENTER, Sleep_StateEnter);
+        Set_State_Event(SM_STATE_EVENT.ENTER, Sleep_StateEnter);
         // "on" is registered only in SLEEP, so a repeated trigger entry while already ACTIVE does
         // nothing.
         Register_State_Msg("on", delegate() { Change_State((int)STATES.ACTIVE); });	// message coming from a trigger event
 
         Edit_State((int)STATES.ACTIVE);
-        Set_State_Event(SM_STATE_EVENT.ON_ENTER, Active_StateEnter);
+        Set_State_Event(SM_STATE_EVENT.ENTER, Active_StateEnter);
         // "off" is registered only in ACTIVE, so leaving the area while asleep does nothing.
         Register_State_Msg("off", DeactivationProcess); // message coming from a trigger event
     }

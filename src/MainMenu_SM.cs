@@ -36,7 +36,7 @@ public partial class MainMenu_SM : StateMachine<MainMenu_SC>
 
 		// FirstBoot runs on the machine's INIT event. Everything below registers per-state
 		// ENTER/UPDATE handlers after Edit_State picks the state being configured.
-		Set_Event(SM_MACHINE_EVENT.INIT, FirstBoot);                            
+		Set_Event(SM_MACHINE_EVENT.FIRST_BOOT, FirstBoot);                            
 
 		Edit_State((byte)STATES.MAIN_MENU);
 		Set_State_Event(SM_STATE_EVENT.ENTER, MainMenu_StateEnter);

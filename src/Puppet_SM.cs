@@ -38,8 +38,8 @@ public class Puppet_SM:StateMachine<Puppet_SC>
 	protected override void Setup_States()
 	{
         #region State Events
-        Set_Event(SM_MACHINE_EVENT.START, FirstBoot);    
-        Set_Event(SM_MACHINE_EVENT.EXTERNAL, ExternalUpdate);    
+        Set_Event(SM_MACHINE_EVENT.FIRST_BOOT, FirstBoot);    
+        Set_Event(SM_MACHINE_EVENT.EXTERNAL_UPDATE, ExternalUpdate);    
  
         #endregion State Events
 

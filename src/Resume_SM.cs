@@ -32,12 +32,12 @@ public class Resume_SM : StateMachine<Resume_SC>
         
         // HIDE
         Edit_State((int)STATES.HIDE);
-        Set_State_Event(SM_STATE_EVENT.STATE_ENTER, Hide_StateEnter);
+        Set_State_Event(SM_STATE_EVENT.ENTER, Hide_StateEnter);
         
         // SHOW
         Edit_State((int)STATES.SHOW);
-        Set_State_Event(SM_STATE_EVENT.STATE_ENTER, Show_StateEnter);
-        Set_State_Event(SM_STATE_EVENT.STATE_UPDATE, Show_StateUpdate);
+        Set_State_Event(SM_STATE_EVENT.ENTER, Show_StateEnter);
+        Set_State_Event(SM_STATE_EVENT.UPDATE, Show_StateUpdate);
         
         // CONFIRM RESTART
         Edit_State((int)STATES.CONFIRM_RESTART);
