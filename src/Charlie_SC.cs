@@ -848,7 +848,7 @@ public class Charlie_SC : State_Controller {
 		// if the player stops to attack, stop
 		if (!CTRL_Attack()|| !Game_SC.GameplayOn) {
 			// The state switches, but this update still finishes the frame.
-			Change_State((byte)Char_State.CONTROL);
+			Change_State((byte)Charlie_SM.STATES.RUN);
 		}
 			
 		// keep aiming while attacking
@@ -1020,7 +1020,7 @@ public class Charlie_SC : State_Controller {
 		
 		// se il player si ferma di sparare smetto
 		if (!CTRL_Attack() || !Game_SC.GameplayOn) {
-			Change_State((byte)Char_State.CONTROL);
+			Change_State((byte)Charlie_SM.STATES.RUN);
 			}
 		
 		// finisce se cambia arma o se cade da un dirupo
@@ -1331,7 +1331,7 @@ public class Charlie_SC : State_Controller {
 						Weapons.currentCut.Show(true);
 						// Animations are not swapped during FLIP, so the flip animation is not cut
 						// short.
-						if (current_state != (int)Char_State.FLIP) animation.Play(Weapons.Weapons[Player.SaveGame.WeaponSlots[0]].IdleAnimation);
+						if (current_state != (int)Charlie_SM.STATES.FLIP) animation.Play(Weapons.Weapons[Player.SaveGame.WeaponSlots[0]].IdleAnimation);
 						SetGunOff();
 						SetGauntletOff();
 						WeaponGUIControl.ammos[0] = Player.SaveGame.WeaponsInfo[Player.SaveGame.WeaponSlots[0]];
@@ -1339,7 +1339,7 @@ public class Charlie_SC : State_Controller {
 				break;
 			case WeaponType.GUN:
 					if (Player.SaveGame.WeaponSlots[1] >= 0) {
-						if (current_state != (int)Char_State.FLIP) _animation.Play(Weapons.Guns[Player.SaveGame.WeaponSlots[1]].IdleAnimation);
+						if (current_state != (int)Charlie_SM.STATES.FLIP) _animation.Play(Weapons.Guns[Player.SaveGame.WeaponSlots[1]].IdleAnimation);
 						SetGunOff();
 						// All guns are hidden before the slotted one is shown, so only one gun is
 						// ever visible.
@@ -1351,7 +1351,7 @@ public class Charlie_SC : State_Controller {
 				break;
 			case WeaponType.ENERGY:
 					if (Player.SaveGame.WeaponSlots[2] >= 0) {
-						if (current_state != (int)Char_State.FLIP) _animation.Play("Idle");
+						if (current_state != (int)Charlie_SM.STATES.FLIP) _animation.Play("Idle");
 						SetGunOff();
 						if (Weapons.currentCut != null) Weapons.currentCut.Show(false);
 						SetGauntletOn();

@@ -19,6 +19,23 @@ public class Game_SC : State_Controller  {
   public const int MAXCOMBOPOINT = 150;
 	
 	public static int[] WorldMultipliers  = new  int[]  { 1, 5, 10};
+
+    // Indices into the save's info arrays (WeaponsInfo, GunsInfo, EnergyInfo) and the hero's
+    // Weaponry, in BONUS_TYPE's order.
+    public static class WEAPONS
+    {
+        public const int BASEBALLBAT = 0, KNIFE = 1, KATANA = 2, AXE = 3, LASERSWORD = 4;
+    }
+
+    public static class GUNS
+    {
+        public const int PISTOL = 0, UZI = 1, SHOTGUN = 2, BAZOOKA = 3;
+    }
+
+    public static class ENERGIES
+    {
+        public const int SHOCK = 0, PLASMA = 1, LASER = 2, DARK = 3;
+    }
   
 	
 	public static int passableMask;

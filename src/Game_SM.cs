@@ -441,58 +441,58 @@ public class Game_SM : StateMachine<Game_SC> {
 	
 	
 	void MSG_Leghold(){
-		Player.SaveGame.TrapsInfo[Game_SC.TRAPS.LEGHOLD].Possessed = true;
-		Player.SaveGame.TrapsInfo[Game_SC.TRAPS.LEGHOLD].Unlocked = true;
+		Player.SaveGame.TrapsInfo[(int)TRAPS.Leghold].Possessed = true;
+		Player.SaveGame.TrapsInfo[(int)TRAPS.Leghold].Unlocked = true;
 		// Trap pickups add to the ammo already held, so picking up two leghold traps stacks their
 		// default ammo. The airstrike sets its ammo instead of adding.
-		Player.SaveGame.TrapsInfo[Game_SC.TRAPS.LEGHOLD].Ammo += Charlie_SC.instance.Weapons.Traps[Game_SC.TRAPS.LEGHOLD].DefaultAmmo;
-		Player.SaveGame.TrapSlots[0] = Game_SC.TRAPS.LEGHOLD;
+		Player.SaveGame.TrapsInfo[(int)TRAPS.Leghold].Ammo += Charlie_SC.instance.Weapons.Traps[(int)TRAPS.Leghold].DefaultAmmo;
+		Player.SaveGame.TrapSlots[0] = (int)TRAPS.Leghold;
 		sc._audioM.AddSound(sc.Sounds.Recharge, 1);
 		// Slot 0 is shared by leghold, mine and vampire bomb; the newest pickup replaces the shown
 		// trap, while the ammo of the others stays saved.
-		Charlie_SC.instance.TrapGUIControl.ammos[0] = Player.SaveGame.TrapsInfo[Game_SC.TRAPS.LEGHOLD];
-		Charlie_SC.instance.trapsFrame[0] = Charlie_SC.instance.Weapons.Traps[Game_SC.TRAPS.LEGHOLD].SpriteFrame;
+		Charlie_SC.instance.TrapGUIControl.ammos[0] = Player.SaveGame.TrapsInfo[(int)TRAPS.Leghold];
+		Charlie_SC.instance.trapsFrame[0] = Charlie_SC.instance.Weapons.Traps[(int)TRAPS.Leghold].SpriteFrame;
 		Charlie_SC.instance.TrapGUIControl.ItemsPresent[0] = true;
 		Charlie_SC.instance.TrapGUIControl.SwitchTo(0);
 		sc.WeaponNames("<leghold>");
 	}
 	
 	void MSG_Mine(){
-		Player.SaveGame.TrapsInfo[Game_SC.TRAPS.LANDMINE].Possessed = true;
-		Player.SaveGame.TrapsInfo[Game_SC.TRAPS.LANDMINE].Unlocked = true;
-		Player.SaveGame.TrapsInfo[Game_SC.TRAPS.LANDMINE].Ammo += Charlie_SC.instance.Weapons.Traps[Game_SC.TRAPS.LANDMINE].DefaultAmmo;
-		Player.SaveGame.TrapSlots[0] = Game_SC.TRAPS.LANDMINE;
+		Player.SaveGame.TrapsInfo[(int)TRAPS.Mine].Possessed = true;
+		Player.SaveGame.TrapsInfo[(int)TRAPS.Mine].Unlocked = true;
+		Player.SaveGame.TrapsInfo[(int)TRAPS.Mine].Ammo += Charlie_SC.instance.Weapons.Traps[(int)TRAPS.Mine].DefaultAmmo;
+		Player.SaveGame.TrapSlots[0] = (int)TRAPS.Mine;
 		sc._audioM.AddSound(sc.Sounds.Recharge, 1);
-		Charlie_SC.instance.TrapGUIControl.ammos[0] = Player.SaveGame.TrapsInfo[Game_SC.TRAPS.LANDMINE];
-		Charlie_SC.instance.trapsFrame[0] = Charlie_SC.instance.Weapons.Traps[Game_SC.TRAPS.LANDMINE].SpriteFrame;
+		Charlie_SC.instance.TrapGUIControl.ammos[0] = Player.SaveGame.TrapsInfo[(int)TRAPS.Mine];
+		Charlie_SC.instance.trapsFrame[0] = Charlie_SC.instance.Weapons.Traps[(int)TRAPS.Mine].SpriteFrame;
 		Charlie_SC.instance.TrapGUIControl.ItemsPresent[0] = true;
 		Charlie_SC.instance.TrapGUIControl.SwitchTo(0);
 		sc.WeaponNames("<mine>");
 	}
 	
 	void MSG_VampireBomb(){
-		Player.SaveGame.TrapsInfo[Game_SC.TRAPS.VAMPIREBOMB].Possessed = true;
-		Player.SaveGame.TrapsInfo[Game_SC.TRAPS.VAMPIREBOMB].Unlocked = true;
-		Player.SaveGame.TrapsInfo[Game_SC.TRAPS.VAMPIREBOMB].Ammo += Charlie_SC.instance.Weapons.Traps[Game_SC.TRAPS.VAMPIREBOMB].DefaultAmmo;
-		Player.SaveGame.TrapSlots[0] = Game_SC.TRAPS.VAMPIREBOMB;
+		Player.SaveGame.TrapsInfo[(int)TRAPS.VampireBomb].Possessed = true;
+		Player.SaveGame.TrapsInfo[(int)TRAPS.VampireBomb].Unlocked = true;
+		Player.SaveGame.TrapsInfo[(int)TRAPS.VampireBomb].Ammo += Charlie_SC.instance.Weapons.Traps[(int)TRAPS.VampireBomb].DefaultAmmo;
+		Player.SaveGame.TrapSlots[0] = (int)TRAPS.VampireBomb;
 		sc._audioM.AddSound(sc.Sounds.Recharge, 1);
-		Charlie_SC.instance.TrapGUIControl.ammos[0] = Player.SaveGame.TrapsInfo[Game_SC.TRAPS.VAMPIREBOMB];
-		Charlie_SC.instance.trapsFrame[0] = Charlie_SC.instance.Weapons.Traps[Game_SC.TRAPS.VAMPIREBOMB].SpriteFrame;
+		Charlie_SC.instance.TrapGUIControl.ammos[0] = Player.SaveGame.TrapsInfo[(int)TRAPS.VampireBomb];
+		Charlie_SC.instance.trapsFrame[0] = Charlie_SC.instance.Weapons.Traps[(int)TRAPS.VampireBomb].SpriteFrame;
 		Charlie_SC.instance.TrapGUIControl.ItemsPresent[0] = true;
 		Charlie_SC.instance.TrapGUIControl.SwitchTo(0);
 		sc.WeaponNames("<vampire>");
 	}
 	
 	void MSG_Saw(){
-		Player.SaveGame.TrapsInfo[Game_SC.TRAPS.SAW].Possessed = true;
-		Player.SaveGame.TrapsInfo[Game_SC.TRAPS.SAW].Unlocked = true;
-		Player.SaveGame.TrapsInfo[Game_SC.TRAPS.SAW].Ammo += Charlie_SC.instance.Weapons.Traps[Game_SC.TRAPS.SAW].DefaultAmmo;
+		Player.SaveGame.TrapsInfo[(int)TRAPS.Saw].Possessed = true;
+		Player.SaveGame.TrapsInfo[(int)TRAPS.Saw].Unlocked = true;
+		Player.SaveGame.TrapsInfo[(int)TRAPS.Saw].Ammo += Charlie_SC.instance.Weapons.Traps[(int)TRAPS.Saw].DefaultAmmo;
 		// The saw and laser traps share slot 1, which needs at least 2 entries; freeze and
 		// airstrike share slot 2.
-		Player.SaveGame.TrapSlots[1] = Game_SC.TRAPS.SAW;
+		Player.SaveGame.TrapSlots[1] = (int)TRAPS.Saw;
 		sc._audioM.AddSound(sc.Sounds.Recharge, 1);
-		Charlie_SC.instance.TrapGUIControl.ammos[1] = Player.SaveGame.TrapsInfo[Game_SC.TRAPS.SAW];
-		Charlie_SC.instance.trapsFrame[1] = Charlie_SC.instance.Weapons.Traps[Game_SC.TRAPS.SAW].SpriteFrame;
+		Charlie_SC.instance.TrapGUIControl.ammos[1] = Player.SaveGame.TrapsInfo[(int)TRAPS.Saw];
+		Charlie_SC.instance.trapsFrame[1] = Charlie_SC.instance.Weapons.Traps[(int)TRAPS.Saw].SpriteFrame;
 		Charlie_SC.instance.TrapGUIControl.ItemsNumber = Mathf.Max(2, Charlie_SC.instance.TrapGUIControl.ItemsNumber);
 		Charlie_SC.instance.TrapGUIControl.ItemsPresent[1] = true;
 		Charlie_SC.instance.TrapGUIControl.SwitchTo(1);
@@ -500,13 +500,13 @@ public class Game_SM : StateMachine<Game_SC> {
 	}
 	
 	void MSG_Laser(){
-		Player.SaveGame.TrapsInfo[Game_SC.TRAPS.LASER].Possessed = true;
-		Player.SaveGame.TrapsInfo[Game_SC.TRAPS.LASER].Unlocked = true;
-		Player.SaveGame.TrapsInfo[Game_SC.TRAPS.LASER].Ammo += Charlie_SC.instance.Weapons.Traps[Game_SC.TRAPS.LASER].DefaultAmmo;
-		Player.SaveGame.TrapSlots[1] = Game_SC.TRAPS.LASER;
+		Player.SaveGame.TrapsInfo[(int)TRAPS.Laser].Possessed = true;
+		Player.SaveGame.TrapsInfo[(int)TRAPS.Laser].Unlocked = true;
+		Player.SaveGame.TrapsInfo[(int)TRAPS.Laser].Ammo += Charlie_SC.instance.Weapons.Traps[(int)TRAPS.Laser].DefaultAmmo;
+		Player.SaveGame.TrapSlots[1] = (int)TRAPS.Laser;
 		sc._audioM.AddSound(sc.Sounds.Recharge, 1);
-		Charlie_SC.instance.TrapGUIControl.ammos[1] = Player.SaveGame.TrapsInfo[Game_SC.TRAPS.LASER];
-		Charlie_SC.instance.trapsFrame[1] = Charlie_SC.instance.Weapons.Traps[Game_SC.TRAPS.LASER].SpriteFrame;
+		Charlie_SC.instance.TrapGUIControl.ammos[1] = Player.SaveGame.TrapsInfo[(int)TRAPS.Laser];
+		Charlie_SC.instance.trapsFrame[1] = Charlie_SC.instance.Weapons.Traps[(int)TRAPS.Laser].SpriteFrame;
 		Charlie_SC.instance.TrapGUIControl.ItemsNumber = Mathf.Max(2, Charlie_SC.instance.TrapGUIControl.ItemsNumber);
 		Charlie_SC.instance.TrapGUIControl.ItemsPresent[1] = true;
 		Charlie_SC.instance.TrapGUIControl.SwitchTo(1);
@@ -514,13 +514,13 @@ public class Game_SM : StateMachine<Game_SC> {
 	}
 	
 	void MSG_Freeze(){
-		Player.SaveGame.TrapsInfo[Game_SC.TRAPS.FREEZE].Possessed = true;
-		Player.SaveGame.TrapsInfo[Game_SC.TRAPS.FREEZE].Unlocked = true;
-		Player.SaveGame.TrapsInfo[Game_SC.TRAPS.FREEZE].Ammo += Charlie_SC.instance.Weapons.Traps[Game_SC.TRAPS.FREEZE].DefaultAmmo;
-		Player.SaveGame.TrapSlots[2] = Game_SC.TRAPS.FREEZE;
+		Player.SaveGame.TrapsInfo[(int)TRAPS.Freeze].Possessed = true;
+		Player.SaveGame.TrapsInfo[(int)TRAPS.Freeze].Unlocked = true;
+		Player.SaveGame.TrapsInfo[(int)TRAPS.Freeze].Ammo += Charlie_SC.instance.Weapons.Traps[(int)TRAPS.Freeze].DefaultAmmo;
+		Player.SaveGame.TrapSlots[2] = (int)TRAPS.Freeze;
 		sc._audioM.AddSound(sc.Sounds.Recharge, 1);
-		Charlie_SC.instance.TrapGUIControl.ammos[2] = Player.SaveGame.TrapsInfo[Game_SC.TRAPS.FREEZE];
-		Charlie_SC.instance.trapsFrame[2] = Charlie_SC.instance.Weapons.Traps[Game_SC.TRAPS.FREEZE].SpriteFrame;
+		Charlie_SC.instance.TrapGUIControl.ammos[2] = Player.SaveGame.TrapsInfo[(int)TRAPS.Freeze];
+		Charlie_SC.instance.trapsFrame[2] = Charlie_SC.instance.Weapons.Traps[(int)TRAPS.Freeze].SpriteFrame;
 		Charlie_SC.instance.TrapGUIControl.ItemsNumber = Mathf.Max(3, Charlie_SC.instance.TrapGUIControl.ItemsNumber);
 		Charlie_SC.instance.TrapGUIControl.ItemsPresent[2] = true;
 		Charlie_SC.instance.TrapGUIControl.SwitchTo(2);
@@ -528,13 +528,13 @@ public class Game_SM : StateMachine<Game_SC> {
 	}
 	
 	void MSG_AirStrike(){
-		Player.SaveGame.TrapsInfo[Game_SC.TRAPS.AIRSTRIKE].Possessed = true;
-		Player.SaveGame.TrapsInfo[Game_SC.TRAPS.AIRSTRIKE].Unlocked = true;
-		Player.SaveGame.TrapsInfo[Game_SC.TRAPS.AIRSTRIKE].Ammo = Charlie_SC.instance.Weapons.Traps[Game_SC.TRAPS.AIRSTRIKE].DefaultAmmo;
-		Player.SaveGame.TrapSlots[2] = Game_SC.TRAPS.AIRSTRIKE;
+		Player.SaveGame.TrapsInfo[(int)TRAPS.AirStrike].Possessed = true;
+		Player.SaveGame.TrapsInfo[(int)TRAPS.AirStrike].Unlocked = true;
+		Player.SaveGame.TrapsInfo[(int)TRAPS.AirStrike].Ammo = Charlie_SC.instance.Weapons.Traps[(int)TRAPS.AirStrike].DefaultAmmo;
+		Player.SaveGame.TrapSlots[2] = (int)TRAPS.AirStrike;
 		sc._audioM.AddSound(sc.Sounds.Recharge, 1);
-		Charlie_SC.instance.TrapGUIControl.ammos[2] = Player.SaveGame.TrapsInfo[Game_SC.TRAPS.AIRSTRIKE];
-		Charlie_SC.instance.trapsFrame[2] = Charlie_SC.instance.Weapons.Traps[Game_SC.TRAPS.AIRSTRIKE].SpriteFrame;
+		Charlie_SC.instance.TrapGUIControl.ammos[2] = Player.SaveGame.TrapsInfo[(int)TRAPS.AirStrike];
+		Charlie_SC.instance.trapsFrame[2] = Charlie_SC.instance.Weapons.Traps[(int)TRAPS.AirStrike].SpriteFrame;
 		Charlie_SC.instance.TrapGUIControl.ItemsNumber = Mathf.Max(3, Charlie_SC.instance.TrapGUIControl.ItemsNumber);
 		Charlie_SC.instance.TrapGUIControl.ItemsPresent[2] = true;
 		Charlie_SC.instance.TrapGUIControl.SwitchTo(2);
@@ -603,7 +603,7 @@ public class Game_SM : StateMachine<Game_SC> {
 		Player.CommandResponses = 0;
 		
 		MusicManager.PlayMusic();
-		if(Player.GameMode == Game_SC.GAMEMODE.STORY)
+		if(Player.GameMode == GAMEMODE.NORMAL)
 			ShowLevelTitle();
 		
 		return;

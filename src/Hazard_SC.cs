@@ -10,7 +10,7 @@ using Drakkar;
 /// </summary>
 public class Hazard_SC : State_Controller {
 	
-	public Hazard_Activation Activation= Hazard_Activation.Timed;// What method can be used to activate the object
+	public Hazard_Activation Activation= Hazard_Activation.Always_Active;// What method can be used to activate the object
 	public Hazard_Behaviour behaviour;// What kind of behaviour this hazard has
     public bool RestoreStateOnEnable;
 	public float DeactivationTimeout=1f;// Timeout before deactivation in the Activate_and_ Behaviour

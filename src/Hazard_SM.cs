@@ -60,7 +60,7 @@ public class Hazard_SM : StateMachine<Hazard_SC>
         if (sc._sequencerActivate != null) sc._sequencerActivate.Init();
         if (sc._sequencerDeactivate != null) sc._sequencerDeactivate.Init();
 
-        if (sc.Activation == Hazard_Activation.Timed)
+        if (sc.Activation == Hazard_Activation.Always_Active)
         {
             // A timed hazard starts ACTIVE at boot; a one-shot activation sound is suppressed for
             // that first entry, while a looping one still plays.

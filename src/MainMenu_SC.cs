@@ -8,6 +8,15 @@ public class MainMenu_SC : State_Controller {
     /// </summary>
     public static bool PlayedIntro = false;
 	public static int menu = 0;
+
+    /// <summary>
+    /// Values of menu: LEVEL_SELECT makes the main menu open on the level select.
+    /// </summary>
+    public enum MENU_STATE
+    {
+        LEVEL_SELECT = 1,
+        END_OF_GAME
+    }
 	
 	internal GUIDriver Main= new GUIDriver();
 	internal GUIDriver Play= new GUIDriver();

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Garnomex;
+using Drakkar;
 
 /// <summary>
 /// Melee hit zone: the collider is switched on only during a swing, and on contact it damages

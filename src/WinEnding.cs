@@ -25,7 +25,7 @@ public class WinEnding : MonoBehaviour
 		// The three-second guard stops a press carried over from gameplay from skipping the
 		// screen.
 		if(life > 3.0f) {
-			if(GarnomexInput.GetTouch() || GarnomexJoypad.GetConfirm()) {
+			if(Drakkar.DrakkarInput.GetTouch() || Drakkar.DrakkarJoypad.GetConfirm()) {
 				NewLevel.EndOfLevel();
 				// Disabling stops Update, so EndOfLevel is called only once.
 				enabled = false;
