@@ -37,6 +37,11 @@ public class Activator_SM : StateMachine<Activator_SC>
             balloonShown = false;
         });
         Set_State_Event(SM_STATE_EVENT.UPDATE, Ready_StateUpdate);
+        // The hero's machine sends "UseKey" when the balloon's button (or the pad's) is pressed.
+        Register_State_Msg("UseKey", () =>
+        {
+            if (sc.guards <= 0 && sc.HasKey) Change_State((byte)STATES.CINEMATIC);
+        });
         Register_State_Msg("out", () =>
         {
             Game_SC.instance.HideGearBalloon();
@@ -72,12 +77,8 @@ public class Activator_SM : StateMachine<Activator_SC>
             return;
         }
 
-        bool hasKey = sc.HasKey;
-        if (!balloonShown) Game_SC.instance.ShowGearBalloon(hasKey);
+        if (!balloonShown) Game_SC.instance.ShowGearBalloon(sc.HasKey);
         balloonShown = true;
-
-        if (hasKey && (DrakkarInput.Button(Game_SC.instance.s_UseKey) || (DrakkarJoypad.JoyPad && DrakkarJoypad.GetBack())))
-            Change_State((byte)STATES.CINEMATIC);
     }
 
     void Cinematic_StateEnter()

@@ -104,6 +104,7 @@ public class Charlie_SM : StateMachine<Charlie_SC>
 
         Edit_State((byte)STATES.HIT);
         Set_State_Event(SM_STATE_EVENT.ENTER, Hit_StateEnter);
+        Set_State_Event(SM_STATE_EVENT.EXIT, () => { sc._rootMove.enabled = true; });
         Set_State_Event(SM_STATE_EVENT.TIMER, Hit_StateTimer);
 
         Edit_State((byte)STATES.DEAD);
@@ -115,7 +116,6 @@ public class Charlie_SM : StateMachine<Charlie_SC>
 
     private void FirstBoot()
     {
-        if (sc._audioM == null) sc._audioM = new AudioManager(sc._gameObject, 1);
         // The configured energy is in only now, so the energy is filled here.
         sc.Properties.ResetEnergy();
         sc.Weapons.Init();
@@ -477,6 +477,8 @@ public class Charlie_SM : StateMachine<Charlie_SC>
         sc.SetWeaponOff();
         string anim = Charlie_SC.HitAnims[Random.Range(0, Charlie_SC.HitAnims.Length)];
         sc._animation.Play(anim);
+        // The root mover would hold the horizontal speed, so it rests while the knockback acts.
+        sc._rootMove.enabled = false;
         if (sc.Params.F2 > 0f) sc._rigidbody.AddForce(-sc.Hitdirection, ForceMode.Impulse);
         Sound(sc.Sounds.Hits);
         // Ends a little early so the next clip's crossfade overlaps the hit's tail.
