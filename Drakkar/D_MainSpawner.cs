@@ -112,16 +112,14 @@ public class D_MainSpawner : MonoBehaviour
         List<GameObject> pool = new List<GameObject>();
         pools[prefab] = pool;
         if (!named.ContainsKey(prefab.name)) named[prefab.name] = prefab;
-        // The copies are made from an inactive prefab, so they wake when first spawned.
-        bool active = prefab.activeSelf;
-        if (active) prefab.SetActive(false);
+        // The copies wake (Awake, OnEnable) when made, as a pool's copies do, then wait switched off.
         for (int i = 0; i < PoolSize; i++)
         {
             GameObject go = (GameObject)Instantiate(prefab);
             go.transform.parent = transform;
+            go.SetActive(false);
             pool.Add(go);
         }
-        if (active) prefab.SetActive(true);
         foreach (MonoBehaviour b in prefab.GetComponentsInChildren<MonoBehaviour>(true)) ScanFields(b, 0);
     }
 

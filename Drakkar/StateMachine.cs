@@ -190,8 +190,10 @@ namespace Drakkar
         private void Tick()
         {
             if (!Ready()) return;
+            byte state = owner.current_state;
             Fire(machineEvents[(int)SM_MACHINE_EVENT.EXTERNAL_UPDATE]);
-            Fire(stateEvents[owner.current_state, (int)SM_STATE_EVENT.UPDATE]);
+            // A state entered by the every-frame handler gets its first update next frame.
+            if (owner.current_state == state) Fire(stateEvents[state, (int)SM_STATE_EVENT.UPDATE]);
             if (!timerOn || timerFrame == Time.frameCount) return;
             timerLeft -= Time.deltaTime;
             // A little slack so that a sum of frame steps equal to the delay counts as reached.

@@ -200,16 +200,16 @@ public partial class MainMenu_SM : StateMachine<MainMenu_SC>
         if (DrakkarInput.Button(D_DrakkarGUI.SPRITE("Story")))
         {
             sc.PlayButton();
-            Change_State((byte)STATES.LEVELS);
             D_DrakkarGUI.currentGUI.Hide();
+            Change_State((byte)STATES.LEVELS);
             DrakkarInput.SetGUIDriver(null);
         }
         //Next state.
         if (DrakkarInput.Button(D_DrakkarGUI.SPRITE("Survival")))
         {
             sc.PlayButton();
-            Change_State((byte)STATES.SURVIVAL);
             D_DrakkarGUI.currentGUI.Hide();
+            Change_State((byte)STATES.SURVIVAL);
             DrakkarInput.SetGUIDriver(null);
         }
         ///Watch "New" GUI
@@ -355,8 +355,8 @@ public partial class MainMenu_SM : StateMachine<MainMenu_SC>
 			D_DrakkarGUI.Table["GUI_Back_FarEast"].Hide();
 			D_DrakkarGUI.Table["GUI_Back_Fantasy"].Hide();
 			D_DrakkarGUI.Table["GUI_Back"].Show();
-			Change_State((byte)STATES.PLAY);
 			D_DrakkarGUI.currentGUI.Hide();
+			Change_State((byte)STATES.PLAY);
             DrakkarInput.SetGUIDriver(null);
         }
 
@@ -500,8 +500,8 @@ public partial class MainMenu_SM : StateMachine<MainMenu_SC>
             D_DrakkarGUI.Table["GUI_Back_FarEast"].Hide();
             D_DrakkarGUI.Table["GUI_Back_Fantasy"].Hide();
             D_DrakkarGUI.Table["GUI_Back"].Show();
-            Change_State((byte)STATES.PLAY);
             D_DrakkarGUI.currentGUI.Hide();
+            Change_State((byte)STATES.PLAY);
             DrakkarInput.SetGUIDriver(null);
         }
         D_DrakkarGUI.SPRITE("prev").SetEnableButton(Player.SaveGame.WorldSelected > 0);

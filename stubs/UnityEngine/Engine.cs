@@ -107,7 +107,7 @@ namespace UnityEngine
             pendingLevel = null;
             foreach (var go in objects.ToArray())
             {
-                if (go && go.transform.parent == null && !go.keep && !go.asset) Object.DestroyImmediate(go);
+                if (go && go.transform.parent == null && !go.keep) Object.DestroyImmediate(go);
             }
             Application.loadedLevelName = name;
             Time.LevelLoaded();
