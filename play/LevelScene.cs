@@ -10,9 +10,9 @@ using static Scenes;
 /// overlays, the music, the camera rig, the level controller, the hero, the spawner with its named
 /// prefabs and the world's enemy prefabs, and the floor. A story level adds, along the way from the
 /// start (x 0) to the exit (x 80): a tutorial zone, pickups, a breakable, two puppets guarding a gear
-/// activator (the key lies before them), a hazard on its timeline, a custom camera zone, the wave
-/// spawner the gear starts, a teleport and the exit; levels 10, 20 and 30 add the boss, woken when
-/// the waves end. A survival arena adds the survival wave spawner, started at once.
+/// activator (the key lies before them), a hazard on its timeline, a custom camera zone, a triggered
+/// hazard, the wave spawner the gear starts, a teleport and the exit; levels 10, 20 and 30 add the
+/// boss, woken when the waves end. A survival arena adds the survival wave spawner, started at once.
 /// </summary>
 public static class LevelScene
 {
@@ -61,7 +61,6 @@ public static class LevelScene
         int level = survival ? 0 : int.Parse(sceneName.Substring("Level ".Length));
         int world = survival ? Array.IndexOf(Survival, sceneName) : (level - 1) / 10;
 
-        Look(world);
         foreach (string g in new[] { "GUI_Main", "!GUI_WeaponTraps", "Pause_GUI", "Survival_GUI", "GUI_MOGA", "GUI_SHIELD" }) Gui(g);
         With<JoyPad_Lost>(Gui("Joy_NO_GUI").gameObject);
         Gui("GUI_Confirm");
@@ -81,6 +80,8 @@ public static class LevelScene
 
         Kit();
         Camera cam = CameraRig();
+        // After the rig: the fog's Awake gives the camera its background colour.
+        Look(world);
         Sequencer rumble = With<Sequencer>(Make("Rumble"), s => s.Name = "Rumble");
         rumble.Steps = new[] { new SequenceStep { Rumble = cam.transform, Amount = 0.15f, Duration = 0.3f } };
         Game(cam, level);
@@ -127,6 +128,8 @@ public static class LevelScene
         GameObject sleeper = Puppet((PUPPET_TYPE)((level - 1) / 10 * 4 + 1), ARMED, null, V(18, 0, 2), false);
         Puppet_SC[] guards = { sentry.GetComponent<Puppet_SC>(), sleeper.GetComponent<Puppet_SC>() };
         Breakable(V(9, 0, -2), guards[1]);
+        // A wall beside the way, for the energy beam to bounce off.
+        Floor("Wall", V(14, 1, 6), V(8, 2, 1));
 
         // The gear takes the key once its guards are dead and starts the waves; the waves' end
         // wakes the boss on a boss level.
@@ -143,7 +146,10 @@ public static class LevelScene
         With<Activator_SM>(gear);
         Shape("GearSlot", gear.transform, V(0, 0.5f, 1));
 
-        Hazard(V(25, 0, 0));
+        Hazard("Hazard", V(25, 0, 0), Hazard_Activation.Always_Active, Hazard_Behaviour.Always_Active);
+        // The spikes also spring once when both guards are dead.
+        GameObject spikes = Hazard("Spikes", V(35, 0, 0), Hazard_Activation.Triggered, Hazard_Behaviour.Activate_and_Deactivate);
+        With<CheckDeadActivation>(spikes, c => c.CheckList = new[] { sentry, sleeper });
         GameObject zone = Box("CameraZone", null, V(30, 1, 0), V(4, 3, 6), 0, true, typeof(CustomCameraTrigger));
         Make("Camera", zone.transform, V(0, 4, -6));
         Transform target = Make("TeleportTarget", null, V(60, 0, 0)).transform;
@@ -151,6 +157,19 @@ public static class LevelScene
         {
             t.Target = target;
             t.Sfx = Sound("Teleport");
+        });
+        // Into the cave: its own fog and music; the level's fog comes back through the teleport above.
+        With<Teleport>(Box("Cave", null, V(65, 1, 0), V(1.5f, 3, 3), 0, true), t =>
+        {
+            t.Target = Make("CaveTarget", null, V(72, 0, 0)).transform;
+            t.Sfx = Sound("Teleport");
+            t.ResetFogColor = false;
+            t.NewFog = new Color(0.05f, 0.05f, 0.1f, 1f);
+            t.NewFogOffset = 2f;
+            t.NewFogScale = 0.1f;
+            t.NewSH9Scale = 0.4f;
+            t.NewFogToAmbient = new Color(0.1f, 0.1f, 0.15f, 1f);
+            t.AlternateMusic = true;
         });
     }
 
@@ -170,6 +189,9 @@ public static class LevelScene
         With<Light>(sun, l => l.color = suns[world]);
         With<DirLightParams>(sun);
         Make("SH9Pivot", null, V(0, 1, 0), typeof(SH9Pivot));
+        // A lamp by the start: its halo fades with the camera's distance.
+        GameObject halo = Shape("Halo", Shape("Lamp", null, V(6, 3, 3)).transform, Vector3.zero).gameObject;
+        With<DrawHalo>(halo, h => { h.MinRange = 2f; h.MaxRange = 8f; h.Pivot = halo.transform; });
     }
 
     /// <summary>The camera rig: its controller, the dolly, and the "Main Camera" on it.</summary>
@@ -205,7 +227,10 @@ public static class LevelScene
             g.BonusTrailPrefabs = new GameObject[0];
             g.EnterFX = Fx("EnterFX");
             g.KeyTakenFX = Fx("KeyTakenFX");
-            g.AirStrikePrefab = Missile("AirStrike", 12f, blast);
+            // The strike's blast is a plain blow: the boss's legs shrug off fire (BossPart_SM).
+            GameObject strike = Explosion("StrikeBlast", false);
+            strike.GetComponent<Impact>().damage = new Damage { Type = DAMAGE_TYPE.BLUNT, BaseDamage = 40, KnockBack = 5 };
+            g.AirStrikePrefab = Missile("AirStrike", 12f, strike);
             g.BonusTrailsCurve = Line();
             g.BonusPopUpCurve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.5f, 1), new Keyframe(1, 0));
             g.DrawerSlide = Line();
@@ -247,6 +272,8 @@ public static class LevelScene
         freezeFrag = Fx("FreezeFrag");
         explosion = Explosion("Explosion", true);
         blast = Explosion("Blast", false);
+        // The bazooka's: fire counts as damage per second (times the frame's time), so 600 is 20 a blast.
+        blast.GetComponent<Impact>().damage.BaseDamage = 600;
         missile = Missile("Missile", 8f, explosion);
         coin = Engine.Prefab(Pickup(BONUS_TYPE.COIN, null, Vector3.zero));
         health = Engine.Prefab(Pickup(BONUS_TYPE.HEALTH, null, Vector3.zero));
@@ -289,6 +316,7 @@ public static class LevelScene
             c.CharlieMaterial = body.sharedMaterial;
             c.GauntletMaterial = Mat("Gauntlet");
             c.Meshes = new[] { body };
+            With<CopyVisibility>(Shape("Hair", mesh, V(0, 1.8f, 0)).gameObject, h => h.Source = body);
             c.GroundCollision = new GroundColl
             {
                 CollisionLayers = Mask("Floor", "Dynamics", "Pushable", "Destroyable"),
@@ -354,7 +382,9 @@ public static class LevelScene
         {
             GameObject trap = Box(((TRAPS)i).ToString() + "Trap", null, Vector3.zero, V(1, 0.5f, 1), 0, true, typeof(Trap), typeof(Weapon));
             Clips(trap, Loop(Clip("TrapIdle", 1f)), Clip("TrapActivate", 1f));
-            With<Weapon>(trap, k => { k.damage = new Damage { BaseDamage = 25 }; k.ActiveAtStart = true; });
+            With<TrapLimiter>(Shape("Mesh", trap.transform, Vector3.zero).gameObject);
+            // The vampire bomb's kill leaves a heart.
+            With<Weapon>(trap, k => { k.damage = new Damage { BaseDamage = 25, Vampire = (TRAPS)i == TRAPS.VampireBomb }; k.ActiveAtStart = true; });
             int n = i;
             With<Trap>(trap, k =>
             {
@@ -472,6 +502,8 @@ public static class LevelScene
         GameObject go = Box(name, null, Vector3.zero, V(0.6f, 0.6f, 1.6f), 18, false, typeof(Rigidbody), typeof(RagdollHelper));
         Renderer mesh = Shape("Mesh", go.transform, Vector3.zero);
         With<RagdollHelper>(go, r => r.impact = go.GetComponent<Rigidbody>());
+        // The hero's death push is an impulse sized for a body's weight.
+        if (!dissolve) With<Rigidbody>(go, r => r.mass = 10f);
         if (dissolve)
         {
             With<Dissolver>(go, d =>
@@ -588,13 +620,16 @@ public static class LevelScene
     }
 
     /// <summary>
-    /// Blades that its timeline switches on at 1 s and off at 3 s of every 4: on, its "Activate"
-    /// sequence re-enables the blade's hit zone and rumbles; off, "Deactivate" puts the blade away.
+    /// Blades: on, their "Activate" sequence re-enables the blade's hit zone and rumbles; off,
+    /// "Deactivate" puts the blade away. One that boots active runs its timeline (off at 3 s, on at 1 s
+    /// of every 4); a triggered one wakes when the hero or a puppet steps into its box.
     /// </summary>
-    static void Hazard(Vector3 at)
+    static GameObject Hazard(string name, Vector3 at, Hazard_Activation activation, Hazard_Behaviour behaviour)
     {
-        GameObject go = Make("Hazard", null, at, typeof(Hazard_SC), typeof(Hazard_SM), typeof(Hazard_Activator));
-        Clips(go, Clip("HazardOn", 0.5f), Clip("HazardOff", 0.5f));
+        bool triggered = activation == Hazard_Activation.Triggered;
+        GameObject go = triggered ? Box(name, null, at, V(2, 3, 4), 0, true, typeof(Hazard_SC), typeof(Hazard_SM))
+            : Make(name, null, at, typeof(Hazard_SC), typeof(Hazard_SM), typeof(Hazard_Activator));
+        Clips(go, Clip("HazardOn", 0.5f), Clip("HazardOff", 0.5f)).playAutomatically = false;
         GameObject blade = Make("Blade", go.transform, V(0, 0.5f, 0), typeof(SphereCollider), typeof(Impact));
         With<SphereCollider>(blade, c => { c.isTrigger = true; c.radius = 1f; c.enabled = false; });
         With<Impact>(blade, i =>
@@ -606,8 +641,8 @@ public static class LevelScene
         });
         With<Hazard_SC>(go, h =>
         {
-            h.Activation = Hazard_Activation.Sleeping;
-            h.behaviour = Hazard_Behaviour.Sleeping;
+            h.Activation = activation;
+            h.behaviour = behaviour;
             h.ActivateSound = Sound("HazardOn");
             h.DeactivateSound = Sound("HazardOff");
             h.ActivateAnim = "HazardOn";
@@ -629,7 +664,8 @@ public static class LevelScene
             s.Name = "Deactivate";
             s.Steps = new[] { new SequenceStep { Target = blade, Active = false } };
         });
-        With<Hazard_Activator>(go, a => a.Events = new[] { new HazardEvent { time = 1f, message = "on" }, new HazardEvent { time = 3f, message = "off" }, new HazardEvent { time = 4f, message = "" } });
+        if (!triggered) With<Hazard_Activator>(go, a => a.Events = new[] { new HazardEvent { time = 1f, message = "on" }, new HazardEvent { time = 3f, message = "off" }, new HazardEvent { time = 4f, message = "" } });
+        return go;
     }
 
     // ------------------------------------------------------------ small builders

@@ -23,6 +23,8 @@ public static class OtherScenes
         Make("MogaControllerManager", typeof(Moga_ControllerManager));
         GameObject pad = Make("MogaPro", typeof(Rigidbody), typeof(ExampleScene_MogaPro));
         pad.rigidbody.useGravity = false;
+        // The model turns slowly on its stand until A+B stops it.
+        pad.rigidbody.angularVelocity = new Vector3(0, 0.5f, 0);
         With<ExampleScene_MogaPro>(pad, p =>
         {
             p.powerOn = Mat("PowerOn");

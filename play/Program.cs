@@ -81,6 +81,7 @@ public static class Host
             case "screen": return Show();
             case "state": return State();
             case "save": return Save();
+            case "look": return Look(rest);
         }
         return "unknown command: " + command + "\n";
     }
@@ -105,6 +106,16 @@ public static class Host
         if (phase != TouchPhase.Began && !touch.HasValue) return;
         Vector2 last = touch.HasValue ? touch.Value.position : Vector2.zero;
         Vector2 p = at ?? last;
+        // A drag moves the finger there over the command's frames, a step each frame, then it rests.
+        for (int f = 1; phase == TouchPhase.Moved && f <= After; f++)
+        {
+            Vector2 from = Vector2.Lerp(last, p, (f - 1) / (float)After), to = Vector2.Lerp(last, p, f / (float)After);
+            Input.SetMouse(to, false);
+            Input.SetTouches(new Touch(0, to, phase, to - from));
+            Engine.Frame();
+            touch = new Touch(0, p, TouchPhase.Stationary);
+            if (f == After) { Input.SetTouches(touch.Value); return; }
+        }
         Input.SetMouse(p, false);
         Input.SetTouches(new Touch(0, p, phase, p - last));
         Engine.Frame();
@@ -157,11 +168,20 @@ public static class Host
             Engine.Frames(After);
             return "";
         }
-        int i = Array.FindIndex(padButtons, b => b.Equals(a[1], StringComparison.OrdinalIgnoreCase));
-        if (i < 0) return "unknown pad button " + a[1] + "\n";
-        KeyCode k = KeyCode.JoystickButton0 + i;
-        if (m) k = (KeyCode)typeof(Moga_ControllerManager).GetField("p1Button" + (i >= 10 && i < 14 ? "DPad" : "") + padButtons[i]).GetValue(m);
-        Key(k, true, true);
+        // "pad A+B" presses the buttons together.
+        string[] names = a[1].Split('+');
+        KeyCode[] keys = new KeyCode[names.Length];
+        for (int n = 0; n < names.Length; n++)
+        {
+            int i = Array.FindIndex(padButtons, b => b.Equals(names[n], StringComparison.OrdinalIgnoreCase));
+            if (i < 0) return "unknown pad button " + names[n] + "\n";
+            keys[n] = KeyCode.JoystickButton0 + i;
+            if (m) keys[n] = (KeyCode)typeof(Moga_ControllerManager).GetField("p1Button" + (i >= 10 && i < 14 ? "DPad" : "") + padButtons[i]).GetValue(m);
+        }
+        foreach (KeyCode k in keys) Input.SetKey(k, true);
+        Engine.Frame();
+        foreach (KeyCode k in keys) Input.SetKey(k, false);
+        Engine.Frames(After - 1);
         return "";
     }
 
@@ -201,6 +221,29 @@ public static class Host
             b.AppendFormat("{0} {1} {2}\n", m.name, m.GetType().Name, state ?? sc.current_state.ToString());
         }
         return b.ToString();
+    }
+
+    // "look <object>": where it is and how it shows; "look" alone: the shader globals, ambient and clear colour.
+    static string Look(string name)
+    {
+        CultureInfo ci = CultureInfo.InvariantCulture;
+        if (name == "")
+        {
+            Camera cam = Camera.main;
+            return string.Format(ci, "_fog={0} _fstart={1} _fmult={2} _SH9={3} _dirL={4} _colL={5} ambient={6} background={7}\n",
+                Shader.GetGlobalColor("_fog"), Shader.GetGlobalFloat("_fstart"), Shader.GetGlobalFloat("_fmult"), Shader.GetGlobalFloat("_SH9"),
+                Shader.GetGlobalVector("_dirL"), Shader.GetGlobalVector("_colL"), RenderSettings.ambientLight, cam ? (object)cam.backgroundColor : "-");
+        }
+        GameObject go = GameObject.Find(name);
+        if (!go) go = UnityEngine.Object.FindObjectsOfType(typeof(Transform)).Cast<Transform>().Select(t => t.gameObject).FirstOrDefault(g => g.name == name);
+        if (!go) return "no object " + name + "\n";
+        StringBuilder b = new StringBuilder();
+        Func<Vector3, string> v = p => string.Format(ci, "({0:F2}, {1:F2}, {2:F2})", p.x, p.y, p.z);
+        b.AppendFormat(ci, "{0} active={1} pos={2} rot={3}", go.name, go.activeInHierarchy, v(go.transform.position), v(go.transform.eulerAngles));
+        if (go.rigidbody) b.AppendFormat(ci, " spin={0}", v(go.rigidbody.angularVelocity));
+        Renderer r = go.renderer;
+        if (r) b.AppendFormat(ci, " renderer={0} visible={1} material={2} color={3}", r.enabled ? "on" : "off", r.isVisible, r.sharedMaterial ? r.sharedMaterial.name : "-", r.sharedMaterial ? (object)r.sharedMaterial.color : "-");
+        return b.Append('\n').ToString();
     }
 
     static string Save()

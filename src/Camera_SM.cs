@@ -272,6 +272,9 @@ public class Camera_SM : StateMachine<Camera_SC>
     //----
     private void Pivot_StateExit()
     {
+        // The dolly's rotation is reset too, as the custom and stop exits do, so the follow modes
+        // do not keep the pivot's angle.
+        sc.Config.Dolly.localRotation = Quaternion.identity;
         sc.Config.Dolly.localPosition = sc.Config.PlayDolly;
     }
 }

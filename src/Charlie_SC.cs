@@ -1112,6 +1112,7 @@ public class Charlie_SC : State_Controller {
 		if (ener.Rays[0] != null) {
 			ener.Rays[0].gameObject.SetActive(false);
 			ener.Rays[0]=null;
+			ener.Lines[0]=null;
 			if (ener.Rays[1] != null) {
 				ener.Lines[1].ShutDown();
 				ener.Rays[1]=null;
@@ -1335,6 +1336,8 @@ public class Charlie_SC : State_Controller {
 						SetGunOff();
 						SetGauntletOff();
 						WeaponGUIControl.ammos[0] = Player.SaveGame.WeaponsInfo[Player.SaveGame.WeaponSlots[0]];
+						// The touch cut button shows once a melee weapon is slotted.
+						s_Cut.SetEnable(!DrakkarJoypad.JoyPad && Game_SC.GameplayOn);
 						}
 				break;
 			case WeaponType.GUN:

@@ -125,6 +125,8 @@ public class Charlie_SM : StateMachine<Charlie_SC>
         sc.EnergyLayers = Weapon.floorLayer | Weapon.dynamicsLayer | Weapon.destroyableLayer | Weapon.pushableLayer;
         sc.RestoreWeapons();
         sc.StoreMasterCheckPoint(sc._transform);
+        // No trap of this level is down yet (the spawner's pools have counted their copies off).
+        Player.CurrentTrapsNum = 0;
     }
 
     // ------------------------------ EVERY FRAME -------------------------
@@ -141,6 +143,7 @@ public class Charlie_SM : StateMachine<Charlie_SC>
             if (sc.hitFX <= 0f) sc.s_Hit.SetEnable(false);
         }
         if (sc.postHitInvulnerability > 0f) sc.postHitInvulnerability -= Time.deltaTime;
+        sc.Properties.HandleFire();
 
         sc.ShowHideGUI();
         if (sc.current_state == (byte)STATES.DEAD) return;
@@ -438,9 +441,11 @@ public class Charlie_SM : StateMachine<Charlie_SC>
             return;
         }
 
-        Vector3 end = fire.position + dir * gun.MaxDistance;
+        // The ray runs on the body's aim line from the shoot point: a hand's fire point is off to
+        // the side and would pass by a target straight ahead. The trail starts at the fire point.
+        Vector3 from = sc.ShootPoint.position, end = from + dir * gun.MaxDistance;
         RaycastHit hit;
-        if (Physics.Raycast(fire.position, dir, out hit, gun.MaxDistance, sc.Weapons.GunLayers))
+        if (Physics.Raycast(from, dir, out hit, gun.MaxDistance, sc.Weapons.GunLayers))
         {
             end = hit.point;
             gun.damage.SendHit(hit.collider.GetComponent<State_Controller>(), sc, sc._transform);
@@ -549,6 +554,8 @@ public class Charlie_SM : StateMachine<Charlie_SC>
 
         bool continuous = sc.Params.P1 >= 3;
         sc.Properties.ApplyDamage(continuous ? sc.Params.F1 * Time.deltaTime : sc.Params.F1);
+        // The hit's effect at the hit spot, as the puppets show it (fire burns for a second).
+        sc.Properties.HitVFX((DAMAGE_TYPE)sc.Params.P1);
         sc.s_Hit.SetEnable(true);
         sc.hitFX = HIT_FX_TIME;
 

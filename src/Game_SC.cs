@@ -407,7 +407,7 @@ public class Game_SC : State_Controller  {
     
         if (DrakkarJoypad.GetPause()
         || DrakkarInput.GetBack()
-        
+        || DrakkarInput.Button(s_Pause)
         )
         {State_Machine.Change_State(2);}
         
@@ -421,10 +421,11 @@ public class Game_SC : State_Controller  {
   #region APPLICATION EVENTS
     private void OnApplicationPause(bool pause)
     {
-        if (current_state != 1) return;
-
         if (pause)
         {
+            // Only a suspend during play pauses and silences the game. The resume branch has no
+            // such guard: the "pause" sent here has left RUN by the time the game comes back.
+            if (current_state != 1) return;
             Get_Msg("pause", this);
             
             // Audio is only muted or restored after the first second since startup.

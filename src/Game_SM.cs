@@ -192,12 +192,12 @@ public class Game_SM : StateMachine<Game_SC> {
 		Time.timeScale = 1f;
 		Time.fixedDeltaTime = sc.fixedTime;
 		Camera_SC.instance.maincamera.enabled = true;
-		// The bullet-time camera is hidden, not destroyed, and this field is not cleared, so a
-		// later kill shot with no puppet hit still finds the old object and turns off the main
-		// camera.
+		// The bullet-time camera is hidden, not destroyed, and the field is cleared, so a later
+		// kill shot with no puppet hit keeps the main camera on.
 		if(sc.bulletTimeCamera)
 		{
 			sc.bulletTimeCamera.SetActive(false);
+			sc.bulletTimeCamera = null;
 		}
 		Charlie_SC.instance._rigidbody.useGravity = true;
 		Charlie_SC.instance._rigidbody.velocity = Vector3.zero;

@@ -50,10 +50,6 @@ public class Hazard_SM : StateMachine<Hazard_SC>
 
     void First_Boot()
     {
-        // Set before the first state change so the initial SLEEP entry plays no deactivation
-        // animation.
-        sc.FirstSleep = true;
-
         sc._sequencerActivate = Sequencer.Find(sc, "Activate");
         sc._sequencerDeactivate = Sequencer.Find(sc, "Deactivate");
 
@@ -71,6 +67,9 @@ public class Hazard_SM : StateMachine<Hazard_SC>
         }
         else
         {
+            // Set only when booting asleep, so the initial SLEEP entry plays no deactivation
+            // animation while a hazard booted ACTIVE plays it on its first real sleep.
+            sc.FirstSleep = true;
             Change_State((int)STATES.SLEEP);
         }
 

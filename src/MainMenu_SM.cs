@@ -358,6 +358,8 @@ public partial class MainMenu_SM : StateMachine<MainMenu_SC>
 			D_DrakkarGUI.currentGUI.Hide();
 			Change_State((byte)STATES.PLAY);
             DrakkarInput.SetGUIDriver(null);
+            // The rest reads the level select's sprites, which the Play screen does not have.
+            return;
         }
 
         // Worlds run from 0 to 2. prev/next and the L1/R1 hints are disabled at the ends, and the
@@ -503,6 +505,7 @@ public partial class MainMenu_SM : StateMachine<MainMenu_SC>
             D_DrakkarGUI.currentGUI.Hide();
             Change_State((byte)STATES.PLAY);
             DrakkarInput.SetGUIDriver(null);
+            return;
         }
         D_DrakkarGUI.SPRITE("prev").SetEnableButton(Player.SaveGame.WorldSelected > 0);
         D_DrakkarGUI.SPRITE("L1").SetEnable(DrakkarJoypad.JoyPad && Player.SaveGame.WorldSelected > 0);

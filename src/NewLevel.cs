@@ -17,6 +17,10 @@ public class NewLevel : DrakkarTrigger
     public override void TriggerAwake()
     {
         instance = this;
+        // Every scene starts in play and with no coins: the ends of a level (the results, a death
+        // in survival) leave gameplay off, and coins count per level (the results' medal).
+        Game_SC.GameplayOn = true;
+        Player.SaveGame.Coins = 0;
     }
 
     public override void TriggerEnter(Collider coll)

@@ -121,7 +121,9 @@ public static class Player
     static T Read<T>(string file, T fresh)
     {
         string path = Path.Combine(Application.persistentDataPath, file);
-        return File.Exists(path) ? JsonSerializer.Deserialize<T>(File.ReadAllText(path), json) : fresh;
+        // An empty file (a write cut short) counts as none.
+        string text = File.Exists(path) ? File.ReadAllText(path) : "";
+        return text.Trim().Length > 0 ? JsonSerializer.Deserialize<T>(text, json) : fresh;
     }
 
     static void Write<T>(string file, T data)

@@ -241,6 +241,15 @@ public class Puppet_SC : State_Controller
 		}
 	}
 
+	// The commands subscribed at first boot are static: a puppet unloaded with its scene must leave
+	// them, or a later freeze would reach it.
+	void OnDestroy()
+	{
+		Player.FreezeCommand -= FreezeCommand;
+		Player.CountTargetables -= CountTargetables;
+		Player.AirStrikeCommand -= AirStrikeCommand;
+	}
+
 	void OnBecameVisible()
 	{
 		shadowBlob.calculate = true;

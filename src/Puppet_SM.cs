@@ -302,8 +302,6 @@ public class Puppet_SM:StateMachine<Puppet_SC>
                     
                 }else{
                     
-                    // Only GUN, BLUNT and CUT die here; a FIRE or ENERGY death with knockback
-                    // matches no case and plays no death.
                     switch((DAMAGE_TYPE)sc.Params.P1)
                     {
                         case DAMAGE_TYPE.GUN:
@@ -325,6 +323,11 @@ public class Puppet_SM:StateMachine<Puppet_SC>
                             }else{
                                 sc.DieInPieces();
                             }
+                        break;
+                        
+                        case DAMAGE_TYPE.FIRE:
+                        case DAMAGE_TYPE.ENERGY:
+                            sc.DieFragged();
                         break;
                     }
                 }
@@ -494,8 +497,7 @@ public class Puppet_SM:StateMachine<Puppet_SC>
         sc.AlreadySpawned = true;
         sc.Properties.ResetEnergy();
         
-        // Subscriptions to static Player events; they last as long as those events hold the
-        // delegates.
+        // Subscriptions to static Player events, left again in Puppet_SC.OnDestroy.
         Player.FreezeCommand+=sc.FreezeCommand;
         Player.CountTargetables+=sc.CountTargetables;
         Player.AirStrikeCommand+=sc.AirStrikeCommand;

@@ -296,9 +296,14 @@ public class Ufo_SM : StateMachine<Ufo_SC>
 		sc._animation.CrossFade("Idle",0.5f);								//When not moving... Is all relaxing...
 		
 		// Once AttackNum reaches AttackCycles the next idle becomes a spawn wave, and
-		// SpawnEnd_StateExit resets the count.
+		// SpawnEnd_StateExit resets the count. The wave's counters start here, once: every pair
+		// comes back through PRE_SPAWN.
 		if (sc.AttackNum >= sc.AttackCycles)								//After a couple of attacks... The cycle restart...
+		{
+			sc.spawned = 0;
+			sc.alivePuppets = 0;
 			Force_Change_State((byte)STATES.PRE_SPAWN);
+		}
 
 	}
 	
@@ -580,8 +585,6 @@ public class Ufo_SM : StateMachine<Ufo_SC>
 	
 	void PreSpawn_StateEnter()
 	{
-		sc.spawned = 0;
-		sc.alivePuppets = 0;
 		sc._animation.CrossFade("Close",0.1f);
 		// This timer is set again at the end of the method; SPAWN follows after one Close clip
 		// length.

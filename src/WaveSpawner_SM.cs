@@ -181,6 +181,8 @@ public class WaveSpawner_SM : Drakkar.StateMachine<WaveSpawner_SC>
 		{
 			// end wave delegated to listeners
 			sc.WaveList[sc.ListStep].step = 0;
+			// Cleared so the next wave's unspawned entries are null again, not this wave's dead.
+			System.Array.Clear(sc.AliveList, 0, sc.AliveList.Length);
 			if(sc.WaveList[sc.ListStep].ActivateOnEnd != null)
 			{
 				sc.WaveList[sc.ListStep].ActivateOnEnd.Get_Msg("on", sc);

@@ -32,7 +32,7 @@
 // FRAME ORDER: time advances; Start (once, for enabled components not started yet); FixedUpdate (once,
 // when timeScale > 0); physics step (Rigidbody velocity/gravity/support, then trigger messages
 // OnTriggerEnter/Stay/Exit, which need a Rigidbody on one side as in Unity); Update; coroutines;
-// LateUpdate; animation advance (clip events via SendMessage); delayed Destroy; pending LoadLevel.
+// LateUpdate; renderers whose visibility changed get OnBecameVisible/OnBecameInvisible; animation advance (clip events via SendMessage); delayed Destroy; pending LoadLevel.
 // Messages are instance methods of any visibility found by reflection (cached per type); an
 // exception thrown by one propagates out of Frame() (so a test sees it).
 // Notes: Camera.main is the first enabled camera whose GameObject.tag is "MainCamera". Layer names come
@@ -132,6 +132,13 @@ namespace UnityEngine
             Each("Update");
             RunCoroutines();
             Each("LateUpdate");
+            foreach (var c in components.ToArray())
+            {
+                var r = c as Renderer;
+                if (r == null || !r.gameObject.IsLive || !r.gameObject.activeInHierarchy || r.isVisible == r.seen) continue;
+                r.seen = !r.seen;
+                r.gameObject.SendMessage(r.seen ? "OnBecameVisible" : "OnBecameInvisible", null, SendMessageOptions.DontRequireReceiver);
+            }
             foreach (var c in components.ToArray())
             {
                 var a = c as Animation;

@@ -82,7 +82,8 @@ namespace UnityEngine
             return k;
         }
 
-        public static bool GetButton(string name) => buttons.Contains(name);
+        // The Input Manager's default button "Jump" is the space bar.
+        public static bool GetButton(string name) => buttons.Contains(name) || (name == "Jump" && GetKey(KeyCode.Space));
         public static bool GetButtonDown(string name) => buttons.Contains(name) && !lastButtons.Contains(name);
         public static bool GetButtonUp(string name) => !buttons.Contains(name) && lastButtons.Contains(name);
         public static float GetAxis(string name)

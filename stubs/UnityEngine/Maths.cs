@@ -325,11 +325,11 @@ namespace UnityEngine
             center = (lo + hi) * 0.5f;
             extents = (hi - lo) * 0.5f;
         }
-        public float SqrDistance(Vector3 p)
+        public float SqrDistance(Vector3 p) => (ClosestPoint(p) - p).sqrMagnitude;
+        public Vector3 ClosestPoint(Vector3 p)
         {
             Vector3 a = min, b = max;
-            var q = new Vector3(Mathf.Clamp(p.x, a.x, b.x), Mathf.Clamp(p.y, a.y, b.y), Mathf.Clamp(p.z, a.z, b.z));
-            return (q - p).sqrMagnitude;
+            return new Vector3(Mathf.Clamp(p.x, a.x, b.x), Mathf.Clamp(p.y, a.y, b.y), Mathf.Clamp(p.z, a.z, b.z));
         }
         // Distance along the ray to the box (entering it), or false; a ray starting inside misses.
         public bool IntersectRay(Ray ray, out float distance)

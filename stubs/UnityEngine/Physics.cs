@@ -127,13 +127,14 @@ namespace UnityEngine
             {
                 var rb = c as Rigidbody;
                 if (rb == null || !rb.gameObject.IsLive || !rb.gameObject.activeInHierarchy) continue;
+                // The base is taken before a MovePosition, so a move down into a floor is held by it.
+                var own = rb.GetComponent<Collider>();
+                float before = own != null ? own.bounds.min.y : rb.transform.position.y;
                 if (rb.movePos.HasValue) rb.transform.position = rb.movePos.Value;
                 rb.movePos = null;
                 if (rb.isKinematic) continue;
                 if (rb.useGravity) rb.velocity += gravity * dt;
                 rb.velocity *= Mathf.Clamp01(1 - rb.drag * dt);
-                var own = rb.GetComponent<Collider>();
-                float before = own != null ? own.bounds.min.y : rb.transform.position.y;
                 rb.transform.position += rb.velocity * dt;
                 if (rb.angularVelocity != Vector3.zero && !rb.freezeRotation)
                 {
@@ -219,7 +220,8 @@ namespace UnityEngine
                 float e = b.extents[i] + radius, f = Mathf.Abs(q[i]) / (e > 0 ? e : 1);
                 if (f > best) { best = f; n = Vector3.zero; n[i] = Mathf.Sign(q[i]); }
             }
-            return new RaycastHit { point = p - n * radius, normal = n, distance = d, collider = c };
+            // A sphere touches the box at the box's point nearest its centre.
+            return new RaycastHit { point = radius > 0 ? b.ClosestPoint(p) : p, normal = n, distance = d, collider = c };
         }
 
         static bool Cast(Ray ray, float radius, out RaycastHit hit, float max, int mask)

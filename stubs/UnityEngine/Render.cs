@@ -21,6 +21,9 @@ namespace UnityEngine
         public static void SetGlobalFloat(string n, float v) => globals[n] = v;
         public static void SetGlobalColor(string n, Color v) => globals[n] = v;
         public static void SetGlobalVector(string n, Vector4 v) => globals[n] = v;
+        public static float GetGlobalFloat(string n) => globals.TryGetValue(n, out var v) ? (float)v : 0f;
+        public static Color GetGlobalColor(string n) => globals.TryGetValue(n, out var v) ? (Color)v : Color.clear;
+        public static Vector4 GetGlobalVector(string n) => globals.TryGetValue(n, out var v) ? (Vector4)v : new Vector4(0, 0, 0, 0);
     }
 
     public class Material : Object
@@ -56,7 +59,10 @@ namespace UnityEngine
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
         public Material[] sharedMaterials = new Material[0];
         [NonSerialized] bool own;
-        public bool isVisible => m_Enabled && gameObject.activeInHierarchy;
+        // Seen by a camera: enabled, active, its position in an enabled camera's view. `seen` is the
+        // last frame's answer (the engine sends OnBecameVisible/OnBecameInvisible when it changes).
+        public bool isVisible => m_Enabled && gameObject.activeInHierarchy && Camera.Sees(transform.position);
+        [NonSerialized] internal bool seen;
         public Material sharedMaterial
         {
             get => sharedMaterials.Length > 0 ? sharedMaterials[0] : null;
@@ -142,6 +148,18 @@ namespace UnityEngine
             float dx = s.x - Screen.width * 0.5f, dy = s.y - Screen.height * 0.5f;
             if (orthographic) return new Vector3(dx, dy, 0) * (orthographicSize * 2 / Screen.height);
             return new Vector3(dx / Focal, dy / Focal, 1);
+        }
+        // Whether an enabled camera has p in front of it, within its far plane and on screen.
+        internal static bool Sees(Vector3 p)
+        {
+            foreach (var c in Engine.components)
+            {
+                var cam = c as Camera;
+                if (cam == null || !cam.onState || !cam.gameObject.IsLive) continue;
+                var s = cam.WorldToScreenPoint(p);
+                if (s.z > 0 && s.z < cam.farClipPlane && s.x >= 0 && s.x <= Screen.width && s.y >= 0 && s.y <= Screen.height) return true;
+            }
+            return false;
         }
         public Ray ScreenPointToRay(Vector3 s)
         {

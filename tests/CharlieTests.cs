@@ -1,0 +1,233 @@
+using System.Linq;
+using System.Reflection;
+using Drakkar;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The hero's jobs, played through the level scenes of play/ (issue 8).</summary>
+[Collection("Engine")]
+public class CharlieTests
+{
+    static Charlie_SC Hero => Charlie_SC.instance;
+
+    static object Get(object o, string field)
+    {
+        return o.GetType().GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+    }
+
+    static float Energy(PuppetProperties p) => (float)Get(p, "CurrentEnergy");
+
+    static void SetEnergy(PuppetProperties p, float e)
+    {
+        typeof(PuppetProperties).GetField("CurrentEnergy", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(p, e);
+    }
+
+    static WeaponType Weapon() => (WeaponType)Get(Hero.Weapons, "CurrentWeaponType");
+
+    static Charlie_SM.STATES HeroState => (Charlie_SM.STATES)Hero.current_state;
+
+    static Puppet_SC Puppet(string name) => GameObject.Find(name).GetComponent<Puppet_SC>();
+
+    static void Hit(float damage, float knockBack)
+    {
+        new Damage { Type = DAMAGE_TYPE.BLUNT, BaseDamage = damage, KnockBack = knockBack }.SendHit(Hero, null, Puppet("WEREWOLF").transform);
+    }
+
+    // A scene left in a cinematic or a pause by an earlier test leaves gameplay off (a static).
+    static void Start(string scene)
+    {
+        Game_SC.GameplayOn = true;
+        Play.Start(scene);
+    }
+
+    // Runs frames until the hero is back in control (after a pickup's fall or a hit).
+    static void UntilRun()
+    {
+        for (int i = 0; i < 100 && HeroState != Charlie_SM.STATES.RUN; i++) Play.Run("frames 1");
+    }
+
+    [Fact]
+    public void TouchPadAndStickMoveTheHero()
+    {
+        Start("Level 1");
+        Play.Run("frames 10", "touch 200 200", "drag 300 200", "frames 20");
+        Assert.Contains("Pad", Play.Run("screen"));
+        Assert.True(Hero.transform.position.x > 1.5f);
+        Play.Run("release");
+        float x = Hero.transform.position.x;
+        Play.Run("frames 10");
+        Assert.InRange(Hero.transform.position.x, x - 0.1f, x + 0.1f);
+
+        DrakkarJoypad.Controls_Shown = true;
+        Play.Run("pad", "pad stick 0 -1", "frames 20");
+        Assert.True(Hero.transform.position.z > 1.5f);
+        Play.Run("pad stick 0 0", "pad");
+    }
+
+    [Fact]
+    public void SpaceJumpsThenFlipsAndLands()
+    {
+        Start("Level 1");
+        Play.Run("frames 10", "key Space");
+        Assert.Equal(Charlie_SM.STATES.JUMP, HeroState);
+        Assert.True(Hero.transform.position.y > 0.2f);
+        Play.Run("frames 3", "key Space");
+        Assert.Equal(Charlie_SM.STATES.FLIP, HeroState);
+        // No third jump in the air.
+        Play.Run("key Space");
+        Assert.Equal(Charlie_SM.STATES.FLIP, HeroState);
+        Play.Run("frames 60");
+        Assert.Equal(Charlie_SM.STATES.RUN, HeroState);
+        Assert.InRange(Hero.transform.position.y, -0.05f, 0.05f);
+        Assert.Equal(2, Player.SaveGame.jumps);
+    }
+
+    [Fact]
+    public void MeleeComboHurtsAPuppet()
+    {
+        Start("Level 1");
+        Play.Run("frames 10", "walk BASEBALL_BAT", "frames 10");
+        Assert.Contains("GUI_Main Cut", Play.Run("screen"));
+        Puppet_SC wolf = Puppet("WEREWOLF");
+        bool chained = false;
+        for (int i = 0; i < 6 && Energy(wolf.Properties) >= 30f; i++)
+        {
+            UntilRun();
+            // Face the puppet coming from +x, then swing twice: the second press chains the next swing.
+            Play.Run("touch 200 200", "drag 300 200", "release", "tap Cut", "tap Cut");
+            for (int f = 0; f < 30; f++)
+            {
+                chained |= (string)Get(Hero, "lastAttackAnim") == "Att2";
+                Play.Run("frames 1");
+            }
+        }
+        Assert.True(Energy(wolf.Properties) < 30f);
+        Assert.True(chained);
+    }
+
+    [Fact]
+    public void GunShotsAndBeamSpendAmmoAndHurt()
+    {
+        Start("Level 2");
+        Play.Run("frames 10", "walk PISTOL", "frames 20");
+        Assert.Equal(WeaponType.GUN, Weapon());
+        Play.Run("touch 1000 300", "drag 1100 300", "frames 30");
+        Assert.Equal(Charlie_SM.STATES.GUN, HeroState);
+        Assert.InRange(Player.SaveGame.GunsInfo[0].Ammo, 20f, 28f);
+        Assert.True(Energy(Puppet("WEREWOLF").Properties) < 30f);
+        Play.Run("release");
+        Assert.Equal(Charlie_SM.STATES.RUN, HeroState);
+
+        Start("Level 4");
+        Play.Run("frames 10", "walk ENERGY_SHOCK", "frames 20", "touch 1000 300", "drag 1100 300", "frames 30");
+        Assert.Equal(Charlie_SM.STATES.ENERGY, HeroState);
+        Assert.InRange(Player.SaveGame.EnergyInfo[0].Ammo, 98f, 99.9f);
+        Assert.True(Energy(Puppet("WEREWOLF").Properties) < 30f);
+        Play.Run("release");
+    }
+
+    [Fact]
+    public void TrapDrawerDropsTheSlottedTrapWithinItsLimits()
+    {
+        Start("Level 3");
+        Play.Run("frames 10", "walk LEGHOLD", "frames 20", "tap TrapDrawer");
+        Assert.Equal(2f, Player.SaveGame.TrapsInfo[0].Ammo);
+        Assert.Equal(1, Player.CurrentTrapsNum);
+        Assert.Contains(Object.FindObjectsOfType(typeof(Trap)).Cast<Trap>(), t => t.name.StartsWith("LegholdTrap") && t.gameObject.activeInHierarchy);
+
+        // At the limit, or out of ammo, nothing drops.
+        Player.CurrentTrapsNum = Charlie_SC.MAX_TRAPS;
+        Play.Run("msg Charlie SetTrap");
+        Assert.Equal(2f, Player.SaveGame.TrapsInfo[0].Ammo);
+        Player.CurrentTrapsNum = 0;
+        Player.SaveGame.TrapsInfo[0].Ammo = 0f;
+        Play.Run("msg Charlie SetTrap");
+        Assert.Equal(0, Player.CurrentTrapsNum);
+    }
+
+    [Fact]
+    public void HitsKillTheHeroWhoRespawnsAtTheCheckpoint()
+    {
+        Start("Level 1");
+        Play.Run("frames 10", "touch 200 200", "drag 300 200", "frames 10", "release");
+        Hit(10f, 2f);
+        Assert.Equal(Charlie_SM.STATES.HIT, HeroState);
+        Assert.Equal(90f, Energy(Hero.Properties));
+        // Still invulnerable: no damage from a second hit.
+        Hit(10f, 2f);
+        Assert.Equal(90f, Energy(Hero.Properties));
+        Play.Run("frames 70");
+        Assert.Equal(Charlie_SM.STATES.RUN, HeroState);
+
+        Hit(200f, 5f);
+        Assert.Equal(Charlie_SM.STATES.DEAD, HeroState);
+        Assert.Equal(24, Hero.gameObject.layer);
+        Assert.Contains("CameraRig Camera_SM FOLLOW_CHARLIE_CORPSE", Play.Run("frames 30", "state"));
+        Assert.Equal(1, Player.SaveGame.deaths);
+        Play.Run("frames 160");
+        Assert.Equal(Charlie_SM.STATES.RUN, HeroState);
+        Assert.Equal(9, Hero.gameObject.layer);
+        Assert.True(Hero.transform.position.x < 1f);
+        // Full again (the sentry may have landed a blow since).
+        Assert.True(Energy(Hero.Properties) > 50f);
+        Assert.Contains("CameraRig Camera_SM FOLLOW_CHARLIE\n", Play.Run("state"));
+    }
+
+    [Fact]
+    public void SurvivalDeathOpensTheRetryScreen()
+    {
+        Player.GameMode = GAMEMODE.SURVIVAL;
+        try
+        {
+            Start("Surv_Transylvania");
+            Play.Run("frames 10");
+            new Damage { BaseDamage = 200f }.SendHit(Hero, null, null);
+            string s = Play.Run("frames 200", "state");
+            Assert.Contains("Game Game_SM SURVIVAL_RESUME", s);
+            Assert.Contains("Charlie Charlie_SM DEAD", s);
+        }
+        finally
+        {
+            Player.GameMode = GAMEMODE.NORMAL;
+        }
+    }
+
+    [Fact]
+    public void SetWeaponTakesADrawerSlotOrAPickupState()
+    {
+        Start("Level 2");
+        Play.Run("frames 10", "walk PISTOL", "frames 20", "msg Game Add_Bat");
+        Assert.Equal(WeaponType.CUT, Weapon());
+        Hero.Params.P1 = (int)WeaponType.GUN;
+        Play.Run("msg Charlie SetWeapon");
+        Assert.Equal(WeaponType.GUN, Weapon());
+        Assert.Equal(WeaponType.GUN, Player.SaveGame.lastShootableType);
+        // An empty slot, by drawer or by pickup state, changes nothing.
+        Hero.Params.P1 = (int)WeaponType.ENERGY;
+        Play.Run("msg Charlie SetWeapon");
+        Hero.Params.P1 = Charlie_SM.ENERGIESTATES.READY;
+        Play.Run("msg Charlie SetWeapon");
+        Assert.Equal(WeaponType.GUN, Weapon());
+    }
+
+    [Fact]
+    public void CameraZoneAndKeyBalloonReachTheirTargets()
+    {
+        Start("Level 1");
+        Assert.Contains("CameraRig Camera_SM FOLLOW_CHARLIE_CUSTOM", Play.Run("frames 10", "walk CameraZone", "state"));
+        Play.Run("walk KEY", "msg Gear free", "msg Gear free", "walk Gear", "frames 10");
+        Assert.Contains("Gear Activator_SM CINEMATIC", Play.Run("tap UseKey", "state"));
+        Assert.Contains("Gear Activator_SM DONE", Play.Run("frames 100", "state"));
+    }
+
+    [Fact]
+    public void TheHeroSlidesOffACorpse()
+    {
+        Start("Level 1");
+        Play.Run("frames 10");
+        D_MainSpawner.spawn("WEREWOLFRagdoll", Hero.transform);
+        Play.Run("frames 30");
+        Assert.True(Hero.transform.position.z > 0.5f);
+        Assert.InRange(Hero.transform.position.y, -0.05f, 0.05f);
+    }
+}
