@@ -16,19 +16,10 @@ public class BossTests
         new Damage { Type = DAMAGE_TYPE.CUT, BaseDamage = 100 }.SendHit(target, Charlie_SC.instance, null);
     }
 
-    /// <summary>Starts scene; the enemies of earlier tests' scenes leave the commands first.</summary>
-    internal static void Start(string scene)
-    {
-        Player.FreezeCommand = () => { };
-        Player.CountTargetables = null;
-        Player.AirStrikeCommand = null;
-        Play.Start(scene);
-    }
-
     /// <summary>Saves the progress the menu reads, then opens the world's tenth level from the level select.</summary>
     static string FromLevelSelect(int world)
     {
-        Start("Main Menu");
+        Play.Start("Main Menu");
         Player.SaveGame.WorldSelected = world;
         Player.SaveGame.MaxLevel = world * 10 + 9;
         Player.Save();
@@ -82,7 +73,7 @@ public class BossTests
     [InlineData(3)]
     public void MinionWaveEndsAndTheShieldDrops(int perWave)
     {
-        Start("Level 10");
+        Play.Start("Level 10");
         Ufo_SC ufo = GameObject.Find("Ufo").GetComponent<Ufo_SC>();
         ufo.AttackCycles = 0;
         ufo.SpawnPerWave = perWave;
@@ -106,7 +97,7 @@ public class BossTests
     [Fact]
     public void ResultsRestartAsksAndReloadsContinueUnlocksTheNextLevel()
     {
-        Start("Main Menu");
+        Play.Start("Main Menu");
         Play.Run("frames 30", "tap Play", "tap Story", "tap 1", "frames 30", "walk COIN", "walk COIN", "walk COIN", "walk Exit", "frames 30");
         string s = Play.Run("screen");
         Assert.Contains("GUI_Results Monete \"3/5\"", s);
@@ -134,7 +125,7 @@ public class BossTests
     [InlineData(1, 5, DIFFICULTY.EASY, 0, 0, 0)]
     public void MedalOnlyImprovesDifficultyRecordOnlyRises(byte prize, int coins, DIFFICULTY played, byte record, byte newPrize, byte newRecord)
     {
-        Start("Level 1");
+        Play.Start("Level 1");
         Play.Run("frames 10");
         Player.SaveGame.LevelsPrizes[0] = prize;
         Player.SaveGame.Coins = coins;
@@ -150,7 +141,7 @@ public class BossTests
     [InlineData(12, false, 12)]
     public void SurvivalBadgeOnlyOnFirstReachingTheWorldsEnd(int maxLevel, bool badge, int newMax)
     {
-        Start("Level 10");
+        Play.Start("Level 10");
         Player.SaveGame.CurrentLevel = 9;
         Player.SaveGame.MaxLevel = maxLevel;
         Play.Run("frames 10", "walk Exit", "frames 30", "tap Continue", "frames 5");

@@ -33,13 +33,6 @@ public class CharlieTests
         new Damage { Type = DAMAGE_TYPE.BLUNT, BaseDamage = damage, KnockBack = knockBack }.SendHit(Hero, null, Puppet("WEREWOLF").transform);
     }
 
-    // A scene left in a cinematic or a pause by an earlier test leaves gameplay off (a static).
-    static void Start(string scene)
-    {
-        Game_SC.GameplayOn = true;
-        Play.Start(scene);
-    }
-
     // Runs frames until the hero is back in control (after a pickup's fall or a hit).
     static void UntilRun()
     {
@@ -49,7 +42,7 @@ public class CharlieTests
     [Fact]
     public void TouchPadAndStickMoveTheHero()
     {
-        Start("Level 1");
+        Play.Start("Level 1");
         Play.Run("frames 10", "touch 200 200", "drag 300 200", "frames 20");
         Assert.Contains("Pad", Play.Run("screen"));
         Assert.True(Hero.transform.position.x > 1.5f);
@@ -67,7 +60,7 @@ public class CharlieTests
     [Fact]
     public void SpaceJumpsThenFlipsAndLands()
     {
-        Start("Level 1");
+        Play.Start("Level 1");
         Play.Run("frames 10", "key Space");
         Assert.Equal(Charlie_SM.STATES.JUMP, HeroState);
         Assert.True(Hero.transform.position.y > 0.2f);
@@ -85,7 +78,7 @@ public class CharlieTests
     [Fact]
     public void MeleeComboHurtsAPuppet()
     {
-        Start("Level 1");
+        Play.Start("Level 1");
         Play.Run("frames 10", "walk BASEBALL_BAT", "frames 10");
         Assert.Contains("GUI_Main Cut", Play.Run("screen"));
         Puppet_SC wolf = Puppet("WEREWOLF");
@@ -108,7 +101,7 @@ public class CharlieTests
     [Fact]
     public void GunShotsAndBeamSpendAmmoAndHurt()
     {
-        Start("Level 2");
+        Play.Start("Level 2");
         Play.Run("frames 10", "walk PISTOL", "frames 20");
         Assert.Equal(WeaponType.GUN, Weapon());
         Play.Run("touch 1000 300", "drag 1100 300", "frames 30");
@@ -118,7 +111,7 @@ public class CharlieTests
         Play.Run("release");
         Assert.Equal(Charlie_SM.STATES.RUN, HeroState);
 
-        Start("Level 4");
+        Play.Start("Level 4");
         Play.Run("frames 10", "walk ENERGY_SHOCK", "frames 20", "touch 1000 300", "drag 1100 300", "frames 30");
         Assert.Equal(Charlie_SM.STATES.ENERGY, HeroState);
         Assert.InRange(Player.SaveGame.EnergyInfo[0].Ammo, 98f, 99.9f);
@@ -129,7 +122,7 @@ public class CharlieTests
     [Fact]
     public void TrapDrawerDropsTheSlottedTrapWithinItsLimits()
     {
-        Start("Level 3");
+        Play.Start("Level 3");
         Play.Run("frames 10", "walk LEGHOLD", "frames 20", "tap TrapDrawer");
         Assert.Equal(2f, Player.SaveGame.TrapsInfo[0].Ammo);
         Assert.Equal(1, Player.CurrentTrapsNum);
@@ -148,7 +141,7 @@ public class CharlieTests
     [Fact]
     public void HitsKillTheHeroWhoRespawnsAtTheCheckpoint()
     {
-        Start("Level 1");
+        Play.Start("Level 1");
         Play.Run("frames 10", "touch 200 200", "drag 300 200", "frames 10", "release");
         Hit(10f, 2f);
         Assert.Equal(Charlie_SM.STATES.HIT, HeroState);
@@ -176,26 +169,19 @@ public class CharlieTests
     [Fact]
     public void SurvivalDeathOpensTheRetryScreen()
     {
+        Play.Start("Surv_Transylvania");
         Player.GameMode = GAMEMODE.SURVIVAL;
-        try
-        {
-            Start("Surv_Transylvania");
-            Play.Run("frames 10");
-            new Damage { BaseDamage = 200f }.SendHit(Hero, null, null);
-            string s = Play.Run("frames 200", "state");
-            Assert.Contains("Game Game_SM SURVIVAL_RESUME", s);
-            Assert.Contains("Charlie Charlie_SM DEAD", s);
-        }
-        finally
-        {
-            Player.GameMode = GAMEMODE.NORMAL;
-        }
+        Play.Run("frames 10");
+        new Damage { BaseDamage = 200f }.SendHit(Hero, null, null);
+        string s = Play.Run("frames 200", "state");
+        Assert.Contains("Game Game_SM SURVIVAL_RESUME", s);
+        Assert.Contains("Charlie Charlie_SM DEAD", s);
     }
 
     [Fact]
     public void SetWeaponTakesADrawerSlotOrAPickupState()
     {
-        Start("Level 2");
+        Play.Start("Level 2");
         Play.Run("frames 10", "walk PISTOL", "frames 20", "msg Game Add_Bat");
         Assert.Equal(WeaponType.CUT, Weapon());
         Hero.Params.P1 = (int)WeaponType.GUN;
@@ -213,7 +199,7 @@ public class CharlieTests
     [Fact]
     public void CameraZoneAndKeyBalloonReachTheirTargets()
     {
-        Start("Level 1");
+        Play.Start("Level 1");
         Assert.Contains("CameraRig Camera_SM FOLLOW_CHARLIE_CUSTOM", Play.Run("frames 10", "walk CameraZone", "state"));
         Play.Run("walk KEY", "msg Gear free", "msg Gear free", "walk Gear", "frames 10");
         Assert.Contains("Gear Activator_SM CINEMATIC", Play.Run("tap UseKey", "state"));
@@ -223,7 +209,7 @@ public class CharlieTests
     [Fact]
     public void TheHeroSlidesOffACorpse()
     {
-        Start("Level 1");
+        Play.Start("Level 1");
         Play.Run("frames 10");
         D_MainSpawner.spawn("WEREWOLFRagdoll", Hero.transform);
         Play.Run("frames 30");

@@ -19,15 +19,11 @@ public class FightTests
     static Puppet_SM.STATES S(Puppet_SC p) => (Puppet_SM.STATES)p.current_state;
     static int Count(string name) => UnityEngine.Object.FindObjectsOfType(typeof(Component)).Cast<Component>().Select(c => c.gameObject).Distinct().Count(g => g.name.StartsWith(name));
 
-    // A fresh game on a pad: earlier tests' scenes were dropped without OnDestroy, so their puppets
-    // are taken off the commands as a new run would have them.
+    // A fresh game on a pad whose help screen was already seen.
     static void Start(string scene)
     {
-        Player.FreezeCommand = () => { };
-        Player.CountTargetables = Player.AirStrikeCommand = null;
-        Game_SC.GameplayOn = true;
-        DrakkarJoypad.Controls_Shown = true;
         Play.Start(scene);
+        DrakkarJoypad.Controls_Shown = true;
         Play.Run("frames 10", "pad");
     }
 
@@ -178,7 +174,9 @@ public class FightTests
         Assert.True(E(Hero.Properties) < 100f);
         Assert.Equal(Puppet_SM.STATES.IDLE, S(frankie));
         Assert.False(frankie.Awake);
-        Fight(wolf);
+        // The hero's blow (the melee itself is the knife's test).
+        Hit(wolf, DAMAGE_TYPE.BLUNT, 100f, 0f);
+        Play.Run("frames 20");
         Assert.False(wolf.gameObject.activeSelf);
         Assert.Equal(1, Count("WEREWOLFRagdoll(Clone)"));
         Assert.Equal(1, Count("COIN(Clone)"));

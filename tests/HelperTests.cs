@@ -112,8 +112,6 @@ public class HelperTests
     public void TrapOffScreenSwitchesOffOnlyOutOfCombat()
     {
         Play.Start("Level 3");
-        // As on a fresh start: an earlier test may have left the static gameplay flag off.
-        Game_SC.GameplayOn = true;
         Play.Run("frames 10", "walk LEGHOLD", "frames 10", "msg Charlie SetTrap", "frames 5");
         GameObject trap = GameObject.Find("LegholdTrap(Clone)");
         Play.Run("walk Teleport", "frames 30");

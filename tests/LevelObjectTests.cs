@@ -13,14 +13,6 @@ public class LevelObjectTests
         return (T)o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
     }
 
-    // Level 1 as a story run starts it: story mode, gameplay on (earlier tests may leave either).
-    static void Start()
-    {
-        Player.GameMode = GAMEMODE.NORMAL;
-        Game_SC.GameplayOn = true;
-        Play.Start("Level 1");
-    }
-
     static T Get<T>(string name) where T : Component
     {
         return GameObject.Find(name).GetComponent<T>();
@@ -48,7 +40,7 @@ public class LevelObjectTests
     [Fact]
     public void TheBatBreaksTheCrateWhichDropsABonusAndWakesItsPuppet()
     {
-        Start();
+        Play.Start("Level 1");
         Play.Run("frames 10", "walk BASEBALL_BAT");
         Charlie_SC.instance.transform.position = new Vector3(9, 0, -0.9f);
         Charlie_SC.instance.transform.rotation = Quaternion.Euler(0, 180, 0);
@@ -63,7 +55,7 @@ public class LevelObjectTests
     [Fact]
     public void BreakableFlashesAndRumblesThenBreaksOnce()
     {
-        Start();
+        Play.Start("Level 1");
         Play.Run("frames 5");
         Breakable_SC crate = Get<Breakable_SC>("Crate");
         Transform mesh = crate.RumbleTarget;
@@ -92,7 +84,7 @@ public class LevelObjectTests
     [Fact]
     public void TimedHazardLoopsAndTheGearTakesTheKeyToStartTheWaves()
     {
-        Start();
+        Play.Start("Level 1");
         Assert.Contains("Hazard Hazard_SM ACTIVE", Play.Run("frames 30", "state"));
         Assert.Contains("Hazard Hazard_SM SLEEP", Play.Run("frames 70", "state"));
         Assert.Contains("Hazard Hazard_SM ACTIVE", Play.Run("frames 60", "state"));
@@ -114,7 +106,7 @@ public class LevelObjectTests
     [Fact]
     public void FirstSleepIsSilentOnlyForAHazardThatBootsAsleep()
     {
-        Start();
+        Play.Start("Level 1");
         Play.Run("frames 5");
         Assert.False(Playing("Spikes", "HazardOff"));
         // The timed hazard booted active: its first "off" (3 s) plays the deactivation.
@@ -126,7 +118,7 @@ public class LevelObjectTests
     [Fact]
     public void HazardActivationKinds()
     {
-        Start();
+        Play.Start("Level 1");
         Hazard_SC spikes = Get<Hazard_SC>("Spikes");
         // Triggered, activate and deactivate: the hero wakes it, its timeout puts it to sleep.
         Assert.Contains("Spikes Hazard_SM ACTIVE", Play.Run("frames 5", "walk Spikes", "state"));
@@ -156,7 +148,7 @@ public class LevelObjectTests
     [Fact]
     public void CheckDeadActivationSendsOnceWhenEveryListedObjectIsGone()
     {
-        Start();
+        Play.Start("Level 1");
         Play.Run("frames 5");
         CheckDeadActivation check = Get<CheckDeadActivation>("Spikes");
         Activator_SC gear = Get<Activator_SC>("Gear");
@@ -171,7 +163,7 @@ public class LevelObjectTests
     [Fact]
     public void TeleportCameraZoneAndCameraModes()
     {
-        Start();
+        Play.Start("Level 1");
         Transform rig = Camera_SC.instance.transform, dolly = Camera_SC.instance.Config.Dolly;
         Assert.Contains("CameraRig Camera_SM FOLLOW_CHARLIE_CUSTOM", Play.Run("frames 5", "walk CameraZone", "state"));
         Assert.Equal(GameObject.Find("CameraZone").transform.Find("Camera").position, rig.position);
@@ -194,7 +186,7 @@ public class LevelObjectTests
     [Fact]
     public void TutorialHintsFadeAndPointAtTheControl()
     {
-        Start();
+        Play.Start("Level 1");
         Tutorial t = Get<Tutorial>("Tutorial");
         Assert.False(t.Texts[0].gameObject.activeSelf);
         string s = Play.Run("frames 5", "walk Tutorial", "frames 20", "screen");
@@ -235,7 +227,7 @@ public class LevelObjectTests
     [Fact]
     public void AWaveEndsOnlyWhenAllOfItHasSpawnedAndDied()
     {
-        Start();
+        Play.Start("Level 1");
         WaveSpawner_SC waves = Get<WaveSpawner_SC>("WaveSpawner");
         // The first wave as long as the second: its dead must not count for the next one.
         waves.WaveList[0].Wave = waves.WaveList[1].Wave;
@@ -248,7 +240,7 @@ public class LevelObjectTests
     [Fact]
     public void WavesEndInTheBulletTimeKillCam()
     {
-        Start();
+        Play.Start("Level 1");
         Play.Run("frames 5", "walk KEY");
         KillGuards();
         Play.Run("walk Gear", "frames 5", "tap UseKey", "frames 50");

@@ -5,7 +5,7 @@ using Xunit;
 
 /// <summary>In a story level: HUD, pickups, drawers, combo, pause, application pause, controllers.</summary>
 [Collection("Engine")]
-public class LevelTests : System.IDisposable
+public class LevelTests
 {
     const BindingFlags All = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
@@ -22,21 +22,8 @@ public class LevelTests : System.IDisposable
     // The trap drawer's centre (GUI -1.55,-0.88 on 1280x720) and an upward drag from it.
     static readonly string[] OpenTrapDrawer = { "touch 82 43", "drag 82 90", "frames 20", "release" };
 
-    // What a fresh run of the game starts with: no pad, play on, no combat (other tests may leave
-    // these set, and these tests leave none behind).
-    static void Fresh()
-    {
-        DrakkarJoypad.JoyPad = DrakkarJoypad.Controls_Shown = DrakkarJoypad.Pro_Controller = false;
-        DrakkarJoypad.CurrentController = DrakkarJoypad.CONTROLLERS.NONE;
-        Game_SC.GameplayOn = true;
-        Player.CombatNotifications = 0;
-    }
-
-    public void Dispose() { Fresh(); }
-
     static void Level(string scene = "Level 1")
     {
-        Fresh();
         Play.Start(scene);
         Play.Run("frames 10");
     }

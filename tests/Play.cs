@@ -1,14 +1,25 @@
 using System;
 using System.IO;
 using UnityEngine;
+using Drakkar;
 
 /// <summary>
-/// Starts a scene the way play/ does, on a fresh save in a folder of its own, and runs commands.
+/// Starts a scene the way play/ does, as a fresh run on a fresh save in a folder of its own, and
+/// runs commands.
 /// </summary>
 static class Play
 {
     public static void Start(string scene)
     {
+        // The statics a run keeps go back to what a fresh run of the game starts with: earlier
+        // tests' scenes were dropped without OnDestroy, and may have left play off or a pad on.
+        Game_SC.GameplayOn = true;
+        Player.GameMode = GAMEMODE.NORMAL;
+        Player.CombatNotifications = 0;
+        Player.FreezeCommand = () => { };
+        Player.CountTargetables = Player.AirStrikeCommand = null;
+        DrakkarJoypad.JoyPad = DrakkarJoypad.Controls_Shown = DrakkarJoypad.Pro_Controller = false;
+        DrakkarJoypad.CurrentController = DrakkarJoypad.CONTROLLERS.NONE;
         Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "GameTests_" + Guid.NewGuid().ToString("N"));
         Player.Load();
         Host.Start(scene);

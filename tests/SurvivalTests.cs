@@ -27,7 +27,7 @@ public class SurvivalTests
     /// <summary>The menu's way in: Play, Survival, Fight, with the first world's survival unlocked.</summary>
     static string Fight()
     {
-        BossTests.Start("Main Menu");
+        Play.Start("Main Menu");
         Player.SaveGame.MaxLevel = 10;
         Player.Save();
         // The arena's intro camera shows its first puppet for 2.5 s.
@@ -83,7 +83,7 @@ public class SurvivalTests
     [InlineData(1, 99999, 7, false, 10450, 99999, 7)]
     public void ScoreIsWavesFragsCutsComboTimesTheWorldAndRecordsOnlyRise(int world, int points, int wave, bool gc, int total, int best, int bestWave)
     {
-        BossTests.Start(Scenes.Survival[world]);
+        Play.Start(Scenes.Survival[world]);
         Play.Run("frames 5");
         Player.SaveGame.WorldSelected = world;
         Player.SurvivalSave.points = points;
@@ -113,7 +113,7 @@ public class SurvivalTests
     [Fact]
     public void EndingPulsesAndGoesOnOnceAfterThreeSeconds()
     {
-        BossTests.Start(Scenes.Ending);
+        Play.Start(Scenes.Ending);
         Play.Run("frames 30");
         WinEnding ending = GameObject.Find("WinEnding").GetComponent<WinEnding>();
         float pulse = Shader.GetGlobalFloat("_pulse");
