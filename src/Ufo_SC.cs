@@ -328,6 +328,15 @@ public class Ufo_SC : State_Controller
 	
     
     #region Commands Information
+	// The commands subscribed at first boot are static: a boss unloaded with its scene must leave
+	// them, or a later freeze, count or air strike would reach it.
+	void OnDestroy()
+	{
+		Player.FreezeCommand -= FreezeCommand;
+		Player.CountTargetables -= CountTargetables;
+		Player.AirStrikeCommand -= AirStrikeCommand;
+	}
+
 	public void FreezeCommand()
 	{
 		if (!Properties.IsDead())

@@ -148,4 +148,16 @@ public class BossTests
         Assert.Equal(badge, Player.SaveGame.NewSurvival);
         Assert.Equal(newMax, Player.SaveGame.MaxLevel);
     }
+
+    [Fact]
+    public void ABossLeftUnfinishedAnswersNoCommandOfTheNextLevel()
+    {
+        Play.Start("Level 10");
+        Play.Run("frames 10", "msg Ufo on", "frames 200");
+        Application.LoadLevel("Level 11");
+        Play.Run("frames 10");
+        Player.CommandResponses = 0;
+        Player.CountTargetables();
+        Assert.Equal(2, Player.CommandResponses);
+    }
 }
