@@ -13,15 +13,12 @@ namespace Drakkar
     {
     }
 
-    /// <summary>Marks a setting that applies to one kind of item only; order places it among the others.</summary>
+    /// <summary>Marks a setting that applies to one kind of item only (an inspector aid; order places it).</summary>
     [AttributeUsage(AttributeTargets.Field)]
     public class PreferenceSpecificAttribute : Attribute
     {
-        public readonly int Order;
-
         public PreferenceSpecificAttribute(int order = 0)
         {
-            Order = order;
         }
     }
 }

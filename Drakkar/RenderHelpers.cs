@@ -111,11 +111,6 @@ namespace Drakkar
             points.Add(transform.position);
         }
     }
-
-    /// <summary>The hero's eyelids; the hero only holds a reference to it.</summary>
-    public class LidsDriver : MonoBehaviour
-    {
-    }
 }
 
 namespace Drakkar.TextBox

@@ -7,8 +7,8 @@ namespace Drakkar
 {
     /// <summary>
     /// One timed effect of a sequence, Time seconds after it starts: shakes Rumble by up to Amount for
-    /// Duration seconds, switches Target on or off (Active), and sends Message to Receiver (or to the
-    /// owner the sequence was found for), each when set.
+    /// Duration seconds, switches Target on or off (Active), and sends Message to the owner the
+    /// sequence was found for, each when set.
     /// </summary>
     [System.Serializable]
     public class SequenceStep
@@ -18,7 +18,6 @@ namespace Drakkar
         public float Amount, Duration;
         public GameObject Target;
         public bool Active = true;
-        public State_Controller Receiver;
         public string Message = string.Empty;
     }
 
@@ -83,8 +82,7 @@ namespace Drakkar
                 }
                 if (s.Rumble) Rumbler.Play_Rumble(this, s.Rumble, s.Amount, s.Duration);
                 if (s.Target) s.Target.SetActive(s.Active);
-                State_Controller to = s.Receiver ? s.Receiver : owner;
-                if (s.Message != string.Empty && to) to.Get_Msg(s.Message);
+                if (s.Message != string.Empty && owner) owner.Get_Msg(s.Message);
             }
         }
     }

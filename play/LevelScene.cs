@@ -88,7 +88,7 @@ public static class LevelScene
         Hero(V(0, 0, 0));
 
         GameObject[] enemies = new GameObject[4];
-        for (int k = 0; k < 4; k++) enemies[k] = Engine.Prefab(Puppet((PUPPET_TYPE)(world * 4 + k), k, null, Vector3.zero, false));
+        for (int k = 0; k < 4; k++) enemies[k] = Engine.Prefab(Puppet((PUPPET_TYPE)(world * 4 + k), k, Vector3.zero, false));
         With<EnemyPrefabs>(Make("Enemies"), e => e.Enemies = enemies);
         Spawner();
 
@@ -119,13 +119,13 @@ public static class LevelScene
             t.Texts = new[] { With<Drakkar.TextBox.CCText>(Shape("Text", t.transform, V(0, 2.5f, 1)).gameObject) };
             t.Others = new[] { Shape("Arrow", t.transform, V(1, 2, 1)) };
         });
-        for (int i = 0; i < 5; i++) Pickup(BONUS_TYPE.COIN, null, V(5 + i, 0.5f, 0));
-        Pickup(BONUS_TYPE.HEALTH, null, V(8, 0.5f, 2));
-        Pickup(gifts[(level - 1) % gifts.Length], null, V(11, 0.5f, 0));
-        Pickup(BONUS_TYPE.KEY, null, V(12, 0.5f, 0));
+        for (int i = 0; i < 5; i++) Pickup(BONUS_TYPE.COIN, V(5 + i, 0.5f, 0));
+        Pickup(BONUS_TYPE.HEALTH, V(8, 0.5f, 2));
+        Pickup(gifts[(level - 1) % gifts.Length], V(11, 0.5f, 0));
+        Pickup(BONUS_TYPE.KEY, V(12, 0.5f, 0));
 
-        GameObject sentry = Puppet((PUPPET_TYPE)((level - 1) / 10 * 4), FISTS, null, V(16, 0, 0), true);
-        GameObject sleeper = Puppet((PUPPET_TYPE)((level - 1) / 10 * 4 + 1), ARMED, null, V(18, 0, 2), false);
+        GameObject sentry = Puppet((PUPPET_TYPE)((level - 1) / 10 * 4), FISTS, V(16, 0, 0), true);
+        GameObject sleeper = Puppet((PUPPET_TYPE)((level - 1) / 10 * 4 + 1), ARMED, V(18, 0, 2), false);
         Puppet_SC[] guards = { sentry.GetComponent<Puppet_SC>(), sleeper.GetComponent<Puppet_SC>() };
         Breakable(V(9, 0, -2), guards[1]);
         // A wall beside the way, for the energy beam to bounce off.
@@ -275,8 +275,8 @@ public static class LevelScene
         // The bazooka's: fire counts as damage per second (times the frame's time), so 600 is 20 a blast.
         blast.GetComponent<Impact>().damage.BaseDamage = 600;
         missile = Missile("Missile", 8f, explosion);
-        coin = Engine.Prefab(Pickup(BONUS_TYPE.COIN, null, Vector3.zero));
-        health = Engine.Prefab(Pickup(BONUS_TYPE.HEALTH, null, Vector3.zero));
+        coin = Engine.Prefab(Pickup(BONUS_TYPE.COIN, Vector3.zero));
+        health = Engine.Prefab(Pickup(BONUS_TYPE.HEALTH, Vector3.zero));
         ray = Prefab("EnergyRay", typeof(LineRenderer), typeof(BoxCollider), typeof(EnergyBeamHandler));
         With<LineRenderer>(ray, l => l.sharedMaterial = Mat("EnergyRay"));
         With<BoxCollider>(ray, c => c.isTrigger = true);
@@ -317,13 +317,7 @@ public static class LevelScene
             c.GauntletMaterial = Mat("Gauntlet");
             c.Meshes = new[] { body };
             With<CopyVisibility>(Shape("Hair", mesh, V(0, 1.8f, 0)).gameObject, h => h.Source = body);
-            c.GroundCollision = new GroundColl
-            {
-                CollisionLayers = Mask("Floor", "Dynamics", "Pushable", "Destroyable"),
-                GroundCollisionLayers = Mask("Floor"),
-                UnstableGround = Mask("Dynamics"),
-                GroundCollisionOffset = 0.2f,
-            };
+            c.GroundCollision = Ground();
             c.Weapons = Weaponry(go, right, left, Make("EnergySpot", mesh, V(0, 1.1f, 0.5f)).transform);
             c.Sounds = new CharlieSounds
             {
@@ -434,9 +428,9 @@ public static class LevelScene
     /// ("Wset"), switch the hit zone on and off ("Won", "Woff"); the shooter's "Push" fires ("shoot")),
     /// its death (ragdoll, pieces, loot) and its sounds. awake: it hunts the hero from the start.
     /// </summary>
-    static GameObject Puppet(PUPPET_TYPE type, int kind, Transform parent, Vector3 at, bool awake)
+    static GameObject Puppet(PUPPET_TYPE type, int kind, Vector3 at, bool awake)
     {
-        GameObject go = Make(type.ToString(), parent, at, typeof(Rigidbody), typeof(BoxCollider), typeof(DrakkarNav), typeof(RootMove), typeof(Puppet_SC), typeof(Puppet_SM));
+        GameObject go = Make(type.ToString(), null, at, typeof(Rigidbody), typeof(BoxCollider), typeof(DrakkarNav), typeof(RootMove), typeof(Puppet_SC), typeof(Puppet_SM));
         go.layer = 10;
         float size = kind == BRUTE ? 1.3f : 1f;
         Body(go, 0.8f * size, 1.8f * size);
@@ -466,7 +460,7 @@ public static class LevelScene
             p.Type = type;
             p.Properties = Properties(t, mesh, 30f + 10f * kind);
             p.Properties.PainThreshold = kind == BRUTE ? 25f : 5f;
-            p.GroundCollision = new GroundColl { CollisionLayers = Mask("Floor", "Dynamics", "Pushable", "Destroyable"), GroundCollisionLayers = Mask("Floor"), UnstableGround = Mask("Dynamics"), GroundCollisionOffset = 0.2f };
+            p.GroundCollision = Ground();
             p.DeathConfig = new PuppetDeathConfig
             {
                 RagDollType = death[0],
@@ -504,12 +498,12 @@ public static class LevelScene
         With<RagdollHelper>(go, r => r.impact = go.GetComponent<Rigidbody>());
         // The hero's death push is an impulse sized for a body's weight.
         if (!dissolve) With<Rigidbody>(go, r => r.mass = 10f);
-        if (dissolve)
+        else
         {
             With<Dissolver>(go, d =>
             {
                 d.meshRenderer = mesh;
-                d.particle = Make("Dust", go.transform, Vector3.zero, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+                d.particle = With<ParticleSystem>(Make("Dust", go.transform, Vector3.zero));
                 d.Shadow = Blob(go.transform);
                 d.Colliders = new[] { go };
             });
@@ -530,8 +524,6 @@ public static class LevelScene
         ufo.IsTheLastBoss = last;
         ufo.IntroMovement = ufo.OutroMovement = Line();
         ufo.Properties = Properties(t, mesh, 300f);
-        ufo.Properties.FreezeOn = freezeOn;
-        ufo.Properties.FreezeOff = freezeOff;
         ufo.Navigator = With<DrakkarNav>(Make("Navigator", t, Vector3.zero), n => n.StopAtDistance = 8f);
         ufo.Glow = With<Drakkar.QuadMapper>(Shape("Glow", mesh, V(0, 0.5f, 0)).gameObject);
         ufo.GlowColor = new Color(1f, 0.3f, 0.2f, 1f);
@@ -565,7 +557,7 @@ public static class LevelScene
             Shape("LegMesh", leg.transform, Vector3.zero);
             ufo.Legs[i] = leg;
             ufo.LegsDamage[i] = Make("LegDamage" + i, mesh, leg.transform.localPosition).transform;
-            ufo.LegsParticles[i] = Make("LegSmoke" + i, ufo.LegsDamage[i], Vector3.zero, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+            ufo.LegsParticles[i] = With<ParticleSystem>(Make("LegSmoke" + i, ufo.LegsDamage[i], Vector3.zero));
             BossPart_SC part = ufo.LegsController[i] = leg.GetComponent<BossPart_SC>();
             part.Boss = ufo;
             part.BossPart = (byte)i;
@@ -594,9 +586,9 @@ public static class LevelScene
     }
 
     /// <summary>A pickup of that type, named by it (the spawner finds pooled ones by that name).</summary>
-    static GameObject Pickup(BONUS_TYPE type, Transform parent, Vector3 at)
+    static GameObject Pickup(BONUS_TYPE type, Vector3 at)
     {
-        GameObject go = Box(type.ToString(), parent, at, V(0.8f, 0.8f, 0.8f), 0, true, typeof(Bonus));
+        GameObject go = Box(type.ToString(), null, at, V(0.8f, 0.8f, 0.8f), 0, true, typeof(Bonus));
         go.GetComponent<Bonus>().Type = type;
         go.AddComponent<Renderer>().sharedMaterial = Mat(type.ToString());
         return go;
@@ -739,7 +731,7 @@ public static class LevelScene
     /// <summary>A blank visible shape (a renderer with its own placeholder material).</summary>
     static Renderer Shape(string name, Transform parent, Vector3 at)
     {
-        Renderer r = Make(name, parent, at, typeof(Renderer)).GetComponent<Renderer>();
+        Renderer r = With<Renderer>(Make(name, parent, at));
         r.sharedMaterial = Mat(name);
         return r;
     }
@@ -765,6 +757,16 @@ public static class LevelScene
         With<Rigidbody>(go, r => r.freezeRotation = true);
     }
 
+    /// <summary>What a character stands on, bumps into, and slides off.</summary>
+    static GroundColl Ground()
+    {
+        return new GroundColl
+        {
+            CollisionLayers = Mask("Floor", "Dynamics", "Pushable", "Destroyable"), GroundCollisionLayers = Mask("Floor"),
+            UnstableGround = Mask("Dynamics"), GroundCollisionOffset = 0.2f,
+        };
+    }
+
     static ShadowBlob Blob(Transform owner)
     {
         return With<ShadowBlob>(Shape("Shadow", owner, Vector3.zero).gameObject);
@@ -773,13 +775,13 @@ public static class LevelScene
     /// <summary>Energy and its effects: fire and ice particles, the fire's sound, the hit spot.</summary>
     static PuppetProperties Properties(Transform owner, Transform mesh, float energy)
     {
-        ParticleSystem fire = Make("FireFX", owner, V(0, 1, 0), typeof(ParticleSystem)).GetComponent<ParticleSystem>();
-        ParticleSystem ice = Make("IceFX", owner, V(0, 1, 0), typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+        ParticleSystem fire = With<ParticleSystem>(Make("FireFX", owner, V(0, 1, 0)));
+        ParticleSystem ice = With<ParticleSystem>(Make("IceFX", owner, V(0, 1, 0)));
         fire.playOnAwake = ice.playOnAwake = false;
         return new PuppetProperties
         {
             Energy = energy, PainThreshold = 5f, FireFX = fire, IceFX = ice,
-            FireSFX = Make("FireSFX", owner, Vector3.zero, typeof(AudioSource)).GetComponent<AudioSource>(),
+            FireSFX = With<AudioSource>(Make("FireSFX", owner, Vector3.zero)),
             FreezeOn = freezeOn, FreezeOff = freezeOff, FreezeFrag = freezeFrag,
             HitSpot = Make("HitSpot", owner, V(0, 1.2f, 0)).transform,
             MeshRoot = mesh,

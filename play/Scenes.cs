@@ -5,7 +5,7 @@ using Drakkar;
 
 /// <summary>
 /// The scenes, built in code as Unity would load them (Engine.SceneLoader calls Build inside
-/// BeginScene/EndScene), and the small builders the scene files and the tests share. Art is left
+/// BeginScene/EndScene), and the small builders the scene files share. Art is left
 /// blank: placeholders stand for meshes, materials, sounds and clips.
 /// </summary>
 public static class Scenes

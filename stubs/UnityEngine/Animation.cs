@@ -7,17 +7,14 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
-    public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
+    public enum WrapMode { Default = 0, Loop = 2 }
 
     public sealed class AnimationEvent
     {
         public float time;
         public string functionName;
         public int intParameter;
-        public float floatParameter;
         public string stringParameter;
-        public Object objectReferenceParameter;
     }
 
     public sealed class AnimationClip : Object
@@ -25,13 +22,7 @@ namespace UnityEngine
         public float length;
         public WrapMode wrapMode;
         [NonSerialized] internal readonly List<AnimationEvent> eventList = new List<AnimationEvent>();
-        public AnimationClip() { }
         public AnimationClip(string name, float length, WrapMode wrapMode = WrapMode.Default) { this.name = name; this.length = length; this.wrapMode = wrapMode; }
-        public AnimationEvent[] events
-        {
-            get => eventList.ToArray();
-            set { eventList.Clear(); eventList.AddRange(value); }
-        }
         public void AddEvent(AnimationEvent e) => eventList.Add(e);
     }
 
@@ -44,13 +35,12 @@ namespace UnityEngine
         public int layer;
         public WrapMode wrapMode;
         public float length => clip.length;
-        public float normalizedTime { get => length > 0 ? time / length : 0; set => time = value * length; }
     }
 
     public sealed class Animation : Behaviour, IEnumerable
     {
         public AnimationClip clip;
-        public bool playAutomatically = true, animatePhysics;
+        public bool playAutomatically = true;
         public WrapMode wrapMode;
         public AnimationClip[] clips = new AnimationClip[0];
         [NonSerialized] List<AnimationState> states;
@@ -82,11 +72,6 @@ namespace UnityEngine
 
         public AnimationState this[string name] => States.Find(s => s.name == name);
         public IEnumerator GetEnumerator() => States.ToArray().GetEnumerator();
-        public AnimationClip GetClip(string name)
-        {
-            var s = this[name];
-            return s != null ? s.clip : null;
-        }
         public void AddClip(AnimationClip c, string name)
         {
             States.RemoveAll(x => x.name == name);
@@ -95,7 +80,6 @@ namespace UnityEngine
             Make(c, name);
         }
 
-        public bool isPlaying => States.Exists(s => s.enabled);
         public bool IsPlaying(string name)
         {
             var s = this[name];
@@ -103,18 +87,11 @@ namespace UnityEngine
         }
 
         public bool Play() => clip != null && Play(clip.name);
-        public bool Play(string name, PlayMode mode = PlayMode.StopSameLayer) => Start(name, 1, mode == PlayMode.StopAll);
-        public void CrossFade(string name, float fadeLength = 0.3f, PlayMode mode = PlayMode.StopSameLayer) => Start(name, 1, mode == PlayMode.StopAll);
-        public void Blend(string name, float targetWeight = 1, float fadeLength = 0.3f)
-        {
-            var s = this[name];
-            if (s == null) return;
-            s.enabled = true;
-            s.weight = targetWeight;
-        }
+        public bool Play(string name) => Start(name);
+        public void CrossFade(string name, float fadeLength = 0.3f) => Start(name);
 
         // A state already playing keeps its time, as in Unity.
-        bool Start(string name, float weight, bool all)
+        bool Start(string name)
         {
             var s = this[name];
             if (s == null)
@@ -124,11 +101,11 @@ namespace UnityEngine
             }
             foreach (var o in States)
             {
-                if (o != s && (all || o.layer == s.layer)) Halt(o);
+                if (o != s && o.layer == s.layer) Halt(o);
             }
             if (!s.enabled) s.time = 0;
             s.enabled = true;
-            s.weight = weight;
+            s.weight = 1;
             return true;
         }
         static void Halt(AnimationState s)
@@ -151,17 +128,13 @@ namespace UnityEngine
                 if (!s.enabled) continue;
                 float from = s.time, to = from + dt * s.speed, len = s.length;
                 var mode = s.wrapMode != WrapMode.Default ? s.wrapMode : wrapMode;
-                bool loops = mode == WrapMode.Loop || mode == WrapMode.PingPong;
+                bool loops = mode == WrapMode.Loop;
                 s.time = to;
                 foreach (var e in s.clip.eventList.ToArray())
                 {
                     if (Crosses(e.time, from, to, loops ? len : 0)) gameObject.SendMessage(e.functionName, e, SendMessageOptions.DontRequireReceiver);
                 }
-                if (!loops && to >= len)
-                {
-                    if (mode == WrapMode.ClampForever) s.time = len;
-                    else Halt(s);
-                }
+                if (!loops && to >= len) Halt(s);
             }
         }
 

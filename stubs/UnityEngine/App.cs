@@ -12,23 +12,19 @@ namespace UnityEngine
         public static float fixedDeltaTime { get => fixedStep ?? Engine.Step; set => fixedStep = value; }
         public static float deltaTime { get; private set; }
         public static float time { get; private set; }
-        public static float unscaledDeltaTime { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
         public static int frameCount { get; private set; }
-        static float levelStart;
 
         internal static void Reset()
         {
             timeScale = 1;
             fixedStep = null;
-            deltaTime = time = unscaledDeltaTime = realtimeSinceStartup = levelStart = 0;
+            deltaTime = time = realtimeSinceStartup = 0;
             frameCount = 0;
         }
-        internal static void LevelLoaded() => levelStart = time;
         internal static void Advance(float step)
         {
             frameCount++;
-            unscaledDeltaTime = step;
             realtimeSinceStartup += step;
             deltaTime = step * timeScale;
             time += deltaTime;
@@ -38,19 +34,13 @@ namespace UnityEngine
     public static class Screen
     {
         public static int width = 1280, height = 720;
-        public static float dpi = 160;
     }
 
-
-    public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
 
     public static class Application
     {
         public static string loadedLevelName { get; internal set; } = "";
-        public static int loadedLevel => Array.IndexOf(Engine.Levels, loadedLevelName);
         public static int targetFrameRate = -1;
-        public static RuntimePlatform platform = RuntimePlatform.LinuxPlayer;
-        public static bool isPlaying => true;
         static string dataDir = Path.Combine(Path.GetTempPath(), "UnityStandIn");
         // Settable by the host or a test; made when read, as the device would have it.
         public static string persistentDataPath
@@ -76,7 +66,6 @@ namespace UnityEngine
     // Reads Resources/<path>.* under the game's folder (src/Resources is copied there).
     public static class Resources
     {
-        public static Object Load(string path) => Load(path, typeof(TextAsset));
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
         public static Object Load(string path, Type type)
         {
@@ -97,11 +86,8 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object m) => Console.WriteLine(m);
-        public static void Log(object m, Object context) => Console.WriteLine(m);
         public static void LogWarning(object m) => Console.WriteLine("Warning: " + m);
-        public static void LogWarning(object m, Object context) => LogWarning(m);
         public static void LogError(object m) => Console.WriteLine("Error: " + m);
-        public static void LogError(object m, Object context) => LogError(m);
     }
 
     // Unity 4 navmesh layers: Default, Not Walkable, Jump, then the project's own.
@@ -111,7 +97,7 @@ namespace UnityEngine
         public static int GetNavMeshLayerFromName(string name) => Array.IndexOf(layers, name);
     }
 
-    public enum FullScreenMovieControlMode { Full, Minimal, CancelOnInput, Hidden }
+    public enum FullScreenMovieControlMode { CancelOnInput = 2 }
 
     public static class Handheld
     {

@@ -17,27 +17,26 @@
 //                               remapped to the copy). Make prefabs inside BeginScene/EndScene, or call
 //                               Prefab(go) before adding components.
 //   Engine.SceneLoader          Action<string>: the host's scene builder. Application.LoadLevel takes
-//                               effect at the end of the current frame: every object not marked
-//                               DontDestroyOnLoad is destroyed, Application.loadedLevelName is set, then
+//                               effect at the end of the current frame: every object is
+//                               destroyed, Application.loadedLevelName is set, then
 //                               SceneLoader(name) runs inside BeginScene/EndScene.
 //   Engine.LoadScene(name)      does the same at once (the host's first scene).
 //   Engine.Levels               string[] of scene names in build order (Application.LoadLevel(int)).
 //   Engine.Frame() / Frames(n)  run one / n frames (see order below).
 //   Engine.Step                 seconds per frame (default 1/30). Time.deltaTime = Step * timeScale.
 //   Engine.ApplicationPause(b)  sends OnApplicationPause(b) to every live MonoBehaviour.
-//   Input.SetKey/SetButton/SetAxis/SetTouches/SetMouse/SetJoystickNames feed input (see Input.cs);
+//   Input.SetKey/SetAxis/SetTouches/SetMouse/SetJoystickNames feed input (see Input.cs);
 //   Down/Up edges compare with the previous frame, so they last one frame.
 //   Application.persistentDataPath is settable (default <temp>/UnityStandIn).
 //
 // FRAME ORDER: time advances; Start (once, for enabled components not started yet); FixedUpdate (once,
 // when timeScale > 0); physics step (Rigidbody velocity/gravity/support, then trigger messages
 // OnTriggerEnter/Stay/Exit, which need a Rigidbody on one side as in Unity); Update; coroutines;
-// LateUpdate; renderers whose visibility changed get OnBecameVisible/OnBecameInvisible; animation advance (clip events via SendMessage); delayed Destroy; pending LoadLevel.
+// LateUpdate; renderers whose visibility changed get OnBecameVisible/OnBecameInvisible; animation advance (clip events via SendMessage); pending LoadLevel.
 // Messages are instance methods of any visibility found by reflection (cached per type); an
 // exception thrown by one propagates out of Frame() (so a test sees it).
 // Notes: Camera.main is the first enabled camera whose GameObject.tag is "MainCamera". Layer names come
 // from <game dir>/ProjectSettings/Layers.txt; Resources.Load reads <game dir>/Resources/<path>.*.
-// Destroy(o) is immediate (== null at once); Destroy(o, t) waits t seconds of game time.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -54,7 +53,6 @@ namespace UnityEngine
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<Component> components = new List<Component>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        internal static readonly List<KeyValuePair<float, Object>> delayedDestroy = new List<KeyValuePair<float, Object>>();
         internal static bool building, silent;
         internal static string pendingLevel;
         static int nextId = 1;
@@ -72,7 +70,6 @@ namespace UnityEngine
             objects.Clear();
             components.Clear();
             coroutines.Clear();
-            delayedDestroy.Clear();
             pendingLevel = null;
             Step = 1f / 30f;
             Time.Reset();
@@ -107,10 +104,9 @@ namespace UnityEngine
             pendingLevel = null;
             foreach (var go in objects.ToArray())
             {
-                if (go && go.transform.parent == null && !go.keep) Object.DestroyImmediate(go);
+                if (go && go.transform.parent == null) Object.DestroyImmediate(go);
             }
             Application.loadedLevelName = name;
-            Time.LevelLoaded();
             BeginScene();
             try { if (SceneLoader != null) SceneLoader(name); }
             finally { EndScene(); }
@@ -143,15 +139,6 @@ namespace UnityEngine
             {
                 var a = c as Animation;
                 if (a != null && a.Runs) a.Advance(Time.deltaTime);
-            }
-            for (int i = delayedDestroy.Count - 1; i >= 0; i--)
-            {
-                if (delayedDestroy[i].Key <= Time.time)
-                {
-                    var o = delayedDestroy[i].Value;
-                    delayedDestroy.RemoveAt(i);
-                    Object.DestroyImmediate(o);
-                }
             }
             Input.EndFrame();
             if (pendingLevel != null) LoadScene(pendingLevel);
@@ -257,13 +244,7 @@ namespace UnityEngine
         static object Arg(Type t, object arg)
         {
             var ev = arg as AnimationEvent;
-            if (ev != null && t != typeof(AnimationEvent))
-            {
-                if (t == typeof(int)) return ev.intParameter;
-                if (t == typeof(float)) return ev.floatParameter;
-                if (t == typeof(string)) return ev.stringParameter;
-                return ev.objectReferenceParameter;
-            }
+            if (ev != null && t != typeof(AnimationEvent)) arg = t == typeof(int) ? ev.intParameter : t == typeof(string) ? ev.stringParameter : null;
             if (arg == null && t.IsValueType) return Activator.CreateInstance(t);
             return arg;
         }
@@ -283,18 +264,15 @@ namespace UnityEngine
         internal static void Resume(Coroutine co)
         {
             if (co.wait != null && !co.wait.done) return;
-            if (Time.time < co.until) return;
             co.frame = Time.frameCount;
             co.wait = null;
-            co.until = 0;
             if (!co.routine.MoveNext())
             {
                 co.done = true;
                 return;
             }
             object y = co.routine.Current;
-            if (y is WaitForSeconds) co.until = Time.time + ((WaitForSeconds)y).seconds;
-            else if (y is Coroutine) co.wait = (Coroutine)y;
+            if (y is Coroutine) co.wait = (Coroutine)y;
             else if (y is IEnumerator) co.wait = co.owner.StartCoroutine((IEnumerator)y);
         }
 

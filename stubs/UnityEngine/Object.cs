@@ -7,7 +7,7 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 4, NotEditable = 8, HideAndDontSave = 13 }
+    public enum HideFlags { HideInHierarchy = 1 }
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
     public class Object
@@ -30,13 +30,6 @@ namespace UnityEngine
             return ReferenceEquals(a, b);
         }
         public static bool operator !=(Object a, Object b) => !(a == b);
-
-        public static void Destroy(Object o) => DestroyImmediate(o);
-        public static void Destroy(Object o, float t)
-        {
-            if (t <= 0) DestroyImmediate(o);
-            else Engine.delayedDestroy.Add(new KeyValuePair<float, Object>(Time.time + t, o));
-        }
 
         public static void DestroyImmediate(Object o)
         {
@@ -73,23 +66,13 @@ namespace UnityEngine
             o.destroyed = true;
         }
 
-        public static void DontDestroyOnLoad(Object o)
-        {
-            var go = o as GameObject ?? ((Component)o).gameObject;
-            go.transform.root.gameObject.keep = true;
-        }
-
 
         public static Object[] FindObjectsOfType(Type t)
         {
             return Engine.components.FindAll(c => t.IsInstanceOfType(c) && c.gameObject.IsLive && c.gameObject.activeInHierarchy).ToArray();
         }
 
-        public static Object Instantiate(Object original) => Clone(original, null, null);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Clone(original, position, rotation);
-        public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null, null); }
-
-        static Object Clone(Object original, Vector3? pos, Quaternion? rot)
+        public static T Instantiate<T>(T original) where T : Object
         {
             var comp = original as Component;
             var src = original as GameObject ?? (comp != null ? comp.gameObject : null);
@@ -98,7 +81,7 @@ namespace UnityEngine
                 var copy = (Object)Activator.CreateInstance(original.GetType(), true);
                 CopyFields(original, copy, new Dictionary<Object, Object>());
                 copy.name = original.name + "(Clone)";
-                return copy;
+                return (T)copy;
             }
             var map = new Dictionary<Object, Object>();
             var root = CloneTree(src, null, map);
@@ -108,10 +91,8 @@ namespace UnityEngine
             {
                 if (kv.Key is Component) CopyFields(kv.Key, kv.Value, map);
             }
-            if (pos.HasValue) root.transform.position = pos.Value;
-            if (rot.HasValue) root.transform.rotation = rot.Value;
             Engine.RefreshTree(root);
-            return comp != null ? map[comp] : root;
+            return (T)(comp != null ? map[comp] : root);
         }
 
         static GameObject CloneTree(GameObject src, Transform parent, Dictionary<Object, Object> map)
@@ -194,13 +175,12 @@ namespace UnityEngine
     public sealed class GameObject : Object
     {
         [NonSerialized] internal readonly List<Component> components = new List<Component>();
-        [NonSerialized] internal bool asset, keep;
+        [NonSerialized] internal bool asset;
         public Transform transform { get; private set; }
         public int layer;
         public string tag = "Untagged";
         public bool activeSelf { get; internal set; }
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name, params Type[] types)
         {
             this.name = name;
@@ -218,7 +198,6 @@ namespace UnityEngine
         {
             get => activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
         }
-        public bool active { get => activeInHierarchy; set => SetActive(value); }
 
         public void SetActive(bool value)
         {
@@ -243,10 +222,7 @@ namespace UnityEngine
         {
             foreach (RequireComponent r in t.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (var need in new[] { r.m_Type0, r.m_Type1 })
-                {
-                    if (need != null && GetComponent(need) == null) AddComponent(need);
-                }
+                if (GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
             }
             var c = Attach(t);
             var b = c as Behaviour;
@@ -292,7 +268,6 @@ namespace UnityEngine
             }
             if (!got && opt == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + name + " has no receiver on " + this.name);
         }
-        public void SendMessage(string name, SendMessageOptions opt) => SendMessage(name, null, opt);
 
         public static GameObject Find(string name)
         {
@@ -318,7 +293,6 @@ namespace UnityEngine
         public Camera camera => GetComponent<Camera>();
         public Light light => GetComponent<Light>();
         public ParticleSystem particleSystem => GetComponent<ParticleSystem>();
-        public AudioSource audio => GetComponent<AudioSource>();
     }
 
     public class Component : Object
@@ -330,22 +304,14 @@ namespace UnityEngine
         public new string name { get => go != null ? go.name : base.name; set { if (go != null) go.name = value; else base.name = value; } }
 
         public T GetComponent<T>() => go.GetComponent<T>();
-        public Component GetComponent(Type t) => go.GetComponent(t);
-        public T[] GetComponents<T>() => go.GetComponents<T>();
-        public Component[] GetComponents(Type t) => go.GetComponents(t);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
-        public Component[] GetComponentsInChildren(Type t, bool includeInactive = false) => go.GetComponentsInChildren(t, includeInactive);
-        public void SendMessage(string n, object v = null, SendMessageOptions o = SendMessageOptions.RequireReceiver) => go.SendMessage(n, v, o);
-        public void SendMessage(string n, SendMessageOptions o) => go.SendMessage(n, null, o);
 
         public Rigidbody rigidbody => go.rigidbody;
         public Renderer renderer => go.renderer;
         public Collider collider => go.collider;
         public Animation animation => go.animation;
-        public Camera camera => go.camera;
         public Light light => go.light;
         public ParticleSystem particleSystem => go.particleSystem;
-        public AudioSource audio => go.audio;
     }
 
     public class Behaviour : Component
@@ -380,39 +346,28 @@ namespace UnityEngine
 
     }
 
-    public class YieldInstruction { }
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal MonoBehaviour owner;
         internal IEnumerator routine;
         internal Coroutine wait;
-        internal float until;
         internal int frame = -1;
         internal bool done;
     }
-    public sealed class WaitForSeconds : YieldInstruction
-    {
-        internal float seconds;
-        public WaitForSeconds(float seconds) => this.seconds = seconds;
-    }
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     // ---- attributes (markers only) ----
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
     public abstract class PropertyAttribute : Attribute { }
     public sealed class RangeAttribute : PropertyAttribute
     {
-        public readonly float min, max;
-        public RangeAttribute(float min, float max) { this.min = min; this.max = max; }
+        public RangeAttribute(float min, float max) { }
     }
     public sealed class SerializeField : Attribute { }
     public sealed class ExecuteInEditMode : Attribute { }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
-        public Type m_Type0, m_Type1;
+        public Type m_Type0;
         public RequireComponent(Type a) => m_Type0 = a;
-        public RequireComponent(Type a, Type b) { m_Type0 = a; m_Type1 = b; }
     }
 }

@@ -7,7 +7,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+    public enum ForceMode { Acceleration = 1, Impulse, VelocityChange }
 
     public class Rigidbody : Component
     {
@@ -18,16 +18,9 @@ namespace UnityEngine
 
         public Vector3 position { get => transform.position; set => transform.position = value; }
         public void MovePosition(Vector3 p) => movePos = p;
-        public void AddForce(Vector3 f, ForceMode mode = ForceMode.Force)
+        public void AddForce(Vector3 f, ForceMode mode)
         {
-            if (isKinematic) return;
-            switch (mode)
-            {
-                case ForceMode.Force: velocity += f * (Time.fixedDeltaTime / mass); break;
-                case ForceMode.Acceleration: velocity += f * Time.fixedDeltaTime; break;
-                case ForceMode.Impulse: velocity += f / mass; break;
-                default: velocity += f; break;
-            }
+            if (!isKinematic) velocity += mode == ForceMode.Acceleration ? f * Time.fixedDeltaTime : mode == ForceMode.Impulse ? f / mass : f;
         }
     }
 
@@ -90,8 +83,6 @@ namespace UnityEngine
         public Vector3 point, normal;
         public float distance;
         public Collider collider { get; internal set; }
-        public Transform transform => collider != null ? collider.transform : null;
-        public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
     }
 
     public static class Physics
@@ -241,16 +232,10 @@ namespace UnityEngine
             return got;
         }
 
-        public static bool Raycast(Vector3 origin, Vector3 dir, float max = Mathf.Infinity, int mask = DefaultRaycastLayers)
-        {
-            RaycastHit h;
-            return Cast(new Ray(origin, dir), 0, out h, max, mask);
-        }
         public static bool Raycast(Vector3 origin, Vector3 dir, out RaycastHit hit, float max = Mathf.Infinity, int mask = DefaultRaycastLayers)
         {
             return Cast(new Ray(origin, dir), 0, out hit, max, mask);
         }
-        public static bool Raycast(Ray ray, float max = Mathf.Infinity, int mask = DefaultRaycastLayers) => Raycast(ray.origin, ray.direction, max, mask);
         public static bool Raycast(Ray ray, out RaycastHit hit, float max = Mathf.Infinity, int mask = DefaultRaycastLayers)
         {
             return Cast(ray, 0, out hit, max, mask);

@@ -45,9 +45,7 @@ namespace UnityEngine
         public void SetTexture(string n, Texture v) => props[n] = v;
         public Texture GetTexture(string n) => Get<Texture>(n, null);
         public void SetTextureOffset(string n, Vector2 v) => props[n + "_ST.offset"] = v;
-        public Vector2 GetTextureOffset(string n) => Get(n + "_ST.offset", Vector2.zero);
         public void SetTextureScale(string n, Vector2 v) => props[n + "_ST.scale"] = v;
-        public Vector2 GetTextureScale(string n) => Get(n + "_ST.scale", Vector2.one);
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
     }
@@ -96,26 +94,21 @@ namespace UnityEngine
     {
         public Vector3[] positions = new Vector3[2];
         public Color startColor = Color.white, endColor = Color.white;
-        public float startWidth = 1, endWidth = 1;
-        public void SetVertexCount(int n) => Array.Resize(ref positions, n);
         public void SetPosition(int i, Vector3 p) => positions[i] = p;
         public void SetColors(Color start, Color end) { startColor = start; endColor = end; }
-        public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
     }
 
     public class TrailRenderer : Renderer
     {
-        public float time = 5, startWidth = 1, endWidth;
+        public float time = 5;
     }
 
 
     // A plain pinhole camera looking down its forward axis; screen pixels from Screen.width/height.
     public class Camera : Behaviour
     {
-        public float fieldOfView = 60, farClipPlane = 1000, depth, orthographicSize = 5;
-        public bool orthographic;
+        public float fieldOfView = 60, farClipPlane = 1000;
         public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0);
-        public int cullingMask = -1;
 
         public static Camera main
         {
@@ -135,18 +128,12 @@ namespace UnityEngine
         public Vector3 WorldToScreenPoint(Vector3 p)
         {
             var l = Quaternion.Inverse(transform.rotation) * (p - transform.position);
-            if (orthographic)
-            {
-                float k = Screen.height * 0.5f / orthographicSize;
-                return new Vector3(Screen.width * 0.5f + l.x * k, Screen.height * 0.5f + l.y * k, l.z);
-            }
             float f = l.z != 0 ? Focal / l.z : 0;
             return new Vector3(Screen.width * 0.5f + l.x * f, Screen.height * 0.5f + l.y * f, l.z);
         }
         Vector3 ScreenDir(Vector3 s)
         {
             float dx = s.x - Screen.width * 0.5f, dy = s.y - Screen.height * 0.5f;
-            if (orthographic) return new Vector3(dx, dy, 0) * (orthographicSize * 2 / Screen.height);
             return new Vector3(dx / Focal, dy / Focal, 1);
         }
         // Whether an enabled camera has p in front of it, within its far plane and on screen.
@@ -163,7 +150,6 @@ namespace UnityEngine
         }
         public Ray ScreenPointToRay(Vector3 s)
         {
-            if (orthographic) return new Ray(transform.position + transform.rotation * ScreenDir(s), transform.forward);
             return new Ray(transform.position, transform.rotation * ScreenDir(s));
         }
     }
@@ -172,32 +158,23 @@ namespace UnityEngine
     public class Light : Behaviour
     {
         public Color color = Color.white;
-        public float intensity = 1, range = 10, spotAngle = 30;
+        public float intensity = 1;
     }
-
-    public enum FogMode { Linear = 1, Exponential, ExponentialSquared }
 
     public static class RenderSettings
     {
         public static Color ambientLight = new Color(0.2f, 0.2f, 0.2f);
-        public static bool fog;
-        public static Color fogColor = Color.gray;
-        public static float fogDensity = 0.01f, fogStartDistance, fogEndDistance = 300;
-        public static FogMode fogMode = FogMode.ExponentialSquared;
     }
 
     // Keeps its state: playing or not (playOnAwake until told), emission, colour; emits nothing.
     public class ParticleSystem : Component
     {
-        public bool enableEmission = true, loop = true, playOnAwake = true;
-        public float emissionRate = 10, startSpeed = 5, startSize = 1, startLifetime = 5, duration = 5, playbackSpeed = 1;
-        public Color startColor = Color.white;
+        public bool enableEmission = true, playOnAwake = true;
         [NonSerialized] bool? playing;
-        [NonSerialized] int count;
         public bool isPlaying => (playing ?? playOnAwake) && gameObject.activeInHierarchy;
         public void Play(bool withChildren = true) => Each(withChildren, p => p.playing = true);
         public void Stop(bool withChildren = true) => Each(withChildren, p => p.playing = false);
-        public void Clear(bool withChildren = true) => Each(withChildren, p => p.count = 0);
+        public void Clear(bool withChildren = true) { }
         void Each(bool children, Action<ParticleSystem> f)
         {
             if (children) foreach (var p in GetComponentsInChildren<ParticleSystem>(true)) f(p);
@@ -208,7 +185,6 @@ namespace UnityEngine
     public sealed class AudioClip : Object
     {
         public float length;
-        public AudioClip() { }
         public AudioClip(string name, float length) { this.name = name; this.length = length; }
     }
 
@@ -217,8 +193,8 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public float volume = 1, pitch = 1, time;
-        public bool loop, mute, playOnAwake = true, ignoreListenerVolume, ignoreListenerPause;
+        public float volume = 1;
+        public bool loop;
         [NonSerialized] float endsAt = -1;
         public bool isPlaying => endsAt >= 0 && (loop || Time.time < endsAt);
         public void Play()
