@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using Drakkar;
 using UnityEngine;
 using Xunit;
@@ -10,19 +9,7 @@ public class CharlieTests
 {
     static Charlie_SC Hero => Charlie_SC.instance;
 
-    static object Get(object o, string field)
-    {
-        return o.GetType().GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
-    }
-
-    static float Energy(PuppetProperties p) => (float)Get(p, "CurrentEnergy");
-
-    static void SetEnergy(PuppetProperties p, float e)
-    {
-        typeof(PuppetProperties).GetField("CurrentEnergy", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(p, e);
-    }
-
-    static WeaponType Weapon() => (WeaponType)Get(Hero.Weapons, "CurrentWeaponType");
+    static WeaponType Weapon() => (WeaponType)Play.Field<object>(Hero.Weapons, "CurrentWeaponType");
 
     static Charlie_SM.STATES HeroState => (Charlie_SM.STATES)Hero.current_state;
 
@@ -83,18 +70,18 @@ public class CharlieTests
         Assert.Contains("GUI_Main Cut", Play.Run("screen"));
         Puppet_SC wolf = Puppet("WEREWOLF");
         bool chained = false;
-        for (int i = 0; i < 6 && Energy(wolf.Properties) >= 30f; i++)
+        for (int i = 0; i < 6 && Play.Energy(wolf.Properties) >= 30f; i++)
         {
             UntilRun();
             // Face the puppet coming from +x, then swing twice: the second press chains the next swing.
             Play.Run("touch 200 200", "drag 300 200", "release", "tap Cut", "tap Cut");
             for (int f = 0; f < 30; f++)
             {
-                chained |= (string)Get(Hero, "lastAttackAnim") == "Att2";
+                chained |= (string)Play.Field<object>(Hero, "lastAttackAnim") == "Att2";
                 Play.Run("frames 1");
             }
         }
-        Assert.True(Energy(wolf.Properties) < 30f);
+        Assert.True(Play.Energy(wolf.Properties) < 30f);
         Assert.True(chained);
     }
 
@@ -107,7 +94,7 @@ public class CharlieTests
         Play.Run("touch 1000 300", "drag 1100 300", "frames 30");
         Assert.Equal(Charlie_SM.STATES.GUN, HeroState);
         Assert.InRange(Player.SaveGame.GunsInfo[0].Ammo, 20f, 28f);
-        Assert.True(Energy(Puppet("WEREWOLF").Properties) < 30f);
+        Assert.True(Play.Energy(Puppet("WEREWOLF").Properties) < 30f);
         Play.Run("release");
         Assert.Equal(Charlie_SM.STATES.RUN, HeroState);
 
@@ -115,7 +102,7 @@ public class CharlieTests
         Play.Run("frames 10", "walk ENERGY_SHOCK", "frames 20", "touch 1000 300", "drag 1100 300", "frames 30");
         Assert.Equal(Charlie_SM.STATES.ENERGY, HeroState);
         Assert.InRange(Player.SaveGame.EnergyInfo[0].Ammo, 98f, 99.9f);
-        Assert.True(Energy(Puppet("WEREWOLF").Properties) < 30f);
+        Assert.True(Play.Energy(Puppet("WEREWOLF").Properties) < 30f);
         Play.Run("release");
     }
 
@@ -145,10 +132,10 @@ public class CharlieTests
         Play.Run("frames 10", "touch 200 200", "drag 300 200", "frames 10", "release");
         Hit(10f, 2f);
         Assert.Equal(Charlie_SM.STATES.HIT, HeroState);
-        Assert.Equal(90f, Energy(Hero.Properties));
+        Assert.Equal(90f, Play.Energy(Hero.Properties));
         // Still invulnerable: no damage from a second hit.
         Hit(10f, 2f);
-        Assert.Equal(90f, Energy(Hero.Properties));
+        Assert.Equal(90f, Play.Energy(Hero.Properties));
         Play.Run("frames 70");
         Assert.Equal(Charlie_SM.STATES.RUN, HeroState);
 
@@ -162,7 +149,7 @@ public class CharlieTests
         Assert.Equal(9, Hero.gameObject.layer);
         Assert.True(Hero.transform.position.x < 1f);
         // Full again (the sentry may have landed a blow since).
-        Assert.True(Energy(Hero.Properties) > 50f);
+        Assert.True(Play.Energy(Hero.Properties) > 50f);
         Assert.Contains("CameraRig Camera_SM FOLLOW_CHARLIE\n", Play.Run("state"));
     }
 

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using Drakkar;
 using UnityEngine;
 using Xunit;
@@ -9,12 +8,7 @@ using Xunit;
 [Collection("Engine")]
 public class FightTests
 {
-    const BindingFlags All = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-
     static Charlie_SC Hero => Charlie_SC.instance;
-    static object F(object o, string n) => o.GetType().GetField(n, All).GetValue(o);
-    static float E(PuppetProperties p) => (float)F(p, "CurrentEnergy");
-    static void SetE(PuppetProperties p, float e) => typeof(PuppetProperties).GetField("CurrentEnergy", All).SetValue(p, e);
     static Puppet_SC P(string name) => GameObject.Find(name).GetComponent<Puppet_SC>();
     static Puppet_SM.STATES S(Puppet_SC p) => (Puppet_SM.STATES)p.current_state;
     static int Count(string name) => UnityEngine.Object.FindObjectsOfType(typeof(Component)).Cast<Component>().Select(c => c.gameObject).Distinct().Count(g => g.name.StartsWith(name));
@@ -97,7 +91,7 @@ public class FightTests
         Assert.Equal(2, beams.Length);
         Assert.Contains(beams, b => Mathf.Abs(b.transform.position.z - 5.5f) < 0.1f);
         Puppet_SC frankie = P("FRANKIE");
-        Assert.InRange(E(frankie.Properties), 1f, 39f);
+        Assert.InRange(Play.Energy(frankie.Properties), 1f, 39f);
         Assert.True(frankie.Awake);
         Assert.InRange(Player.SaveGame.EnergyInfo[0].Ammo, 99f, 99.9f);
         Play.Run("pad look 0 0", "up JoystickButton5");
@@ -141,11 +135,11 @@ public class FightTests
         Assert.Equal(2, Player.CommandResponses);
         Assert.Equal(2f, Player.SaveGame.TrapsInfo[2].Ammo);
         // A frozen puppet next to the hero does not strike.
-        float energy = E(Hero.Properties);
+        float energy = Play.Energy(Hero.Properties);
         Play.Run("frames 120");
-        Assert.Equal(energy, E(Hero.Properties));
+        Assert.Equal(energy, Play.Energy(Hero.Properties));
         Play.Run("frames 200");
-        Assert.False((bool)F(wolf, "frozen"));
+        Assert.False((bool)Play.Field<object>(wolf, "frozen"));
         Assert.NotEqual(Puppet_SM.STATES.FROZEN, S(frankie));
     }
 
@@ -159,7 +153,7 @@ public class FightTests
         Assert.Equal(4, Player.CommandResponses);
         Assert.Equal(2, Count("AirStrike(Clone)"));
         Play.Run("frames 40");
-        Assert.True(E(shaolin.Properties) < 30f && E(samurai.Properties) < 40f);
+        Assert.True(Play.Energy(shaolin.Properties) < 30f && Play.Energy(samurai.Properties) < 40f);
         Assert.Equal(2f, Player.SaveGame.TrapsInfo[5].Ammo);
     }
 
@@ -171,7 +165,7 @@ public class FightTests
         Assert.Equal(Puppet_SM.STATES.APROACHING, S(wolf));
         // The sentry comes to the hero and strikes.
         Play.Run("walk BASEBALL_BAT", "frames 70");
-        Assert.True(E(Hero.Properties) < 100f);
+        Assert.True(Play.Energy(Hero.Properties) < 100f);
         Assert.Equal(Puppet_SM.STATES.IDLE, S(frankie));
         Assert.False(frankie.Awake);
         // The hero's blow (the melee itself is the knife's test).
@@ -193,13 +187,13 @@ public class FightTests
     {
         Start("Level 1");
         Play.Run("walk KEY", "frames 20");
-        Hero.Properties.ApplyDamage(E(Hero.Properties) - 1f);
+        Hero.Properties.ApplyDamage(Play.Energy(Hero.Properties) - 1f);
         for (int i = 0; i < 50 && Hero.current_state != (byte)Charlie_SM.STATES.DEAD; i++) Play.Run("frames 2");
-        Assert.True(((Drakkar.Sprite)F(Hero, "s_Hit")).enable);
+        Assert.True(((Drakkar.Sprite)Play.Field<object>(Hero, "s_Hit")).enable);
         Assert.Equal(1, Count("CharlieRagdoll(Clone)"));
         Assert.Contains("FOLLOW_CHARLIE_CORPSE", Play.Run("state"));
         Play.Run("frames 100");
-        Assert.Equal(100f, E(Hero.Properties));
+        Assert.Equal(100f, Play.Energy(Hero.Properties));
         Assert.True(Hero.transform.position.x < 1f);
     }
 
@@ -210,10 +204,10 @@ public class FightTests
         Puppet_SC wolf = P("WEREWOLF");
         Action<DAMAGE_TYPE, float, float, int, float, Puppet_SM.STATES> check = (type, damage, knock, combo, left, state) =>
         {
-            SetE(wolf.Properties, 100f);
-            typeof(Charlie_SC).GetField("currentCombo", All).SetValue(Hero, combo);
+            Play.SetEnergy(wolf.Properties, 100f);
+            Play.SetField(Hero, "currentCombo", combo);
             Hit(wolf, type, damage, knock);
-            Assert.Equal(left, E(wolf.Properties), 3);
+            Assert.Equal(left, Play.Energy(wolf.Properties), 3);
             Assert.Equal(state, S(wolf));
         };
         check(DAMAGE_TYPE.BLUNT, 10f, 0f, 5, 85f, Puppet_SM.STATES.HIT);
@@ -236,7 +230,7 @@ public class FightTests
         {
             wolf.gameObject.SetActive(true);
             int before = Count(left), kills = Player.SaveGame.kills;
-            SetE(wolf.Properties, 5f);
+            Play.SetEnergy(wolf.Properties, 5f);
             blow();
             Assert.False(wolf.gameObject.activeSelf);
             Assert.Equal(before + 1, Count(left));

@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using Drakkar;
 using UnityEngine;
 using Xunit;
@@ -8,11 +7,6 @@ using Xunit;
 [Collection("Engine")]
 public class LevelObjectTests
 {
-    static T F<T>(object o, string field)
-    {
-        return (T)o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
-    }
-
     static T Get<T>(string name) where T : Component
     {
         return GameObject.Find(name).GetComponent<T>();
@@ -47,7 +41,7 @@ public class LevelObjectTests
         // The bat already touches the crate when the hero is put there: the swings after the first hit it.
         string s = Play.Run("tap Cut", "frames 20", "tap Cut", "frames 20", "tap Cut", "frames 20", "state");
         Assert.DoesNotContain("Crate Breakable_SM", s);
-        Assert.True(F<bool>(Get<Activator_SC>("Gear").Guards[1], "Awake"));
+        Assert.True(Play.Field<bool>(Get<Activator_SC>("Gear").Guards[1], "Awake"));
         Assert.Equal(1, Player.SaveGame.boxBreak);
         Assert.Contains(Object.FindObjectsOfType(typeof(Bonus)).Cast<Bonus>(), b => b.name.EndsWith("(Clone)") && Vector3.Distance(b.transform.position, new Vector3(9, 0, -2)) < 1.5f);
     }
@@ -73,7 +67,7 @@ public class LevelObjectTests
         Bonus bonus = Object.FindObjectsOfType(typeof(Bonus)).Cast<Bonus>().Single(b => b.name.EndsWith("(Clone)"));
         Assert.True(bonus.transform.position.y > crate.transform.position.y);
         Assert.False(crate.gameObject.activeSelf);
-        Assert.True(F<bool>(crate.ActivateOnBreak, "Awake"));
+        Assert.True(Play.Field<bool>(crate.ActivateOnBreak, "Awake"));
 
         Hit(crate, 15);
         crate.gameObject.SetActive(true);
@@ -95,7 +89,7 @@ public class LevelObjectTests
         KillGuards();
         Assert.Contains("GUI_Main UseKey", Play.Run("frames 5", "screen"));
         Assert.Contains("Gear Activator_SM CINEMATIC", Play.Run("tap UseKey", "state"));
-        Assert.Equal("", F<string>(Charlie_SC.instance, "CurrentKey"));
+        Assert.Equal("", Play.Field<string>(Charlie_SC.instance, "CurrentKey"));
         string s = Play.Run("frames 50", "state");
         Assert.Contains("Gear Activator_SM DONE", s);
         Assert.Contains("WaveSpawner WaveSpawner_SM ON", s);
@@ -213,7 +207,7 @@ public class LevelObjectTests
         int killed = 0;
         for (int f = 0; f < frames && waves.current_state == (byte)WaveSpawner_SM.STATES.ON; f++)
         {
-            foreach (Puppet_SC p in F<Puppet_SC[]>(waves, "AliveList").Where(p => p && !p.Properties.IsDead()))
+            foreach (Puppet_SC p in Play.Field<Puppet_SC[]>(waves, "AliveList").Where(p => p && !p.Properties.IsDead()))
             {
                 Hit(p, 1000);
                 last = p;
@@ -254,7 +248,7 @@ public class LevelObjectTests
         Puppet_SC last = null;
         Assert.Equal(5, KillWaves(waves, 300, ref last));
         Assert.Equal(0.2f, Time.timeScale);
-        GameObject cam = F<GameObject>(Game_SC.instance, "bulletTimeCamera");
+        GameObject cam = Play.Field<GameObject>(Game_SC.instance, "bulletTimeCamera");
         Assert.True(cam.activeSelf);
         Assert.Equal(last.transform.position, cam.transform.position);
         Assert.False(main.enabled);
@@ -265,7 +259,7 @@ public class LevelObjectTests
         Assert.Contains("WaveSpawner WaveSpawner_SM OFF", Play.Run("state"));
 
         // A later slow motion with no puppet hit keeps the main camera on.
-        typeof(Charlie_SC).GetField("lastPuppetHit", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Charlie_SC.instance, null);
+        Play.SetField(Charlie_SC.instance, "lastPuppetHit", null);
         Game_SC.instance.Params.F1 = 2f;
         Game_SC.instance.Get_Msg("timeScale", waves);
         Engine.Frame();

@@ -1,4 +1,3 @@
-using System.Reflection;
 using Drakkar;
 using UnityEngine;
 using Xunit;
@@ -7,15 +6,11 @@ using Xunit;
 [Collection("Engine")]
 public class LevelTests
 {
-    const BindingFlags All = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-
-    static T F<T>(object o, string n) { return (T)o.GetType().GetField(n, All).GetValue(o); }
-
     static Charlie_SC Hero { get { return Charlie_SC.instance; } }
-    static float Energy { set { Hero.Properties.GetType().GetField("CurrentEnergy", All).SetValue(Hero.Properties, value); } get { return F<float>(Hero.Properties, "CurrentEnergy"); } }
+    static float Energy { set { Play.SetEnergy(Hero.Properties, value); } get { return Play.Energy(Hero.Properties); } }
     static Drakkar.Sprite Hud(string name) { return D_DrakkarGUI.MainGUI.GetSprite(name); }
     static AudioSource Music { get { return GameObject.Find("Music").GetComponent<AudioSource>(); } }
-    static GUIDrawerControl Traps { get { return F<GUIDrawerControl>(Hero, "TrapGUIControl"); } }
+    static GUIDrawerControl Traps { get { return Play.Field<GUIDrawerControl>(Hero, "TrapGUIControl"); } }
     static WeaponInfo Trap(TRAPS t) { return Player.SaveGame.TrapsInfo[(int)t]; }
     static int DefaultAmmo(TRAPS t) { return Hero.Weapons.Traps[(int)t].DefaultAmmo; }
 
@@ -84,7 +79,7 @@ public class LevelTests
         Assert.Contains("WeaponNotify \"Air Strike\"", Play.Run("screen"));
 
         Play.Run("walk KEY");
-        Assert.Equal("KEY", F<string>(Hero, "CurrentKey"));
+        Assert.Equal("KEY", Play.Field<string>(Hero, "CurrentKey"));
     }
 
     [Fact]
@@ -97,13 +92,13 @@ public class LevelTests
         // Slot 0: leghold, mine, vampire bomb; slot 1: saw, laser; slot 2: freeze, air strike.
         Play.Run("msg Game Leghold++", "msg Game Mine++", "msg Game Laser++", "msg Game Freeze++");
         Assert.Equal(new[] { (int)TRAPS.Mine, (int)TRAPS.Laser, (int)TRAPS.Freeze }, Player.SaveGame.TrapSlots);
-        Assert.Same(Trap(TRAPS.Mine), F<WeaponInfo[]>(Traps, "ammos")[0]);
+        Assert.Same(Trap(TRAPS.Mine), Play.Field<WeaponInfo[]>(Traps, "ammos")[0]);
         Assert.Equal(DefaultAmmo(TRAPS.Leghold), (int)Trap(TRAPS.Leghold).Ammo);
         Play.Run("msg Game Vamp++", "msg Game Saw++", "msg Game AirStrike++");
         Assert.Equal(new[] { (int)TRAPS.VampireBomb, (int)TRAPS.Saw, (int)TRAPS.AirStrike }, Player.SaveGame.TrapSlots);
-        Assert.Equal(Hero.Weapons.Traps[(int)TRAPS.AirStrike].SpriteFrame, F<int[]>(Hero, "trapsFrame")[2]);
-        Assert.Equal(3, F<int>(Traps, "ItemsNumber"));
-        Assert.Equal(2, F<int[]>(Traps, "selectionOrder")[0]); // the last pickup is in front
+        Assert.Equal(Hero.Weapons.Traps[(int)TRAPS.AirStrike].SpriteFrame, Play.Field<int[]>(Hero, "trapsFrame")[2]);
+        Assert.Equal(3, Play.Field<int>(Traps, "ItemsNumber"));
+        Assert.Equal(2, Play.Field<int[]>(Traps, "selectionOrder")[0]); // the last pickup is in front
     }
 
     [Fact]
@@ -112,14 +107,14 @@ public class LevelTests
         Level();
         Play.Run("msg Game Leghold++", "msg Game Saw++");
         Play.Run(OpenTrapDrawer);
-        Assert.True(F<bool>(Traps, "Open"));
+        Assert.True(Play.Field<bool>(Traps, "Open"));
         Assert.True(DrakkarTime.Pause);
         Assert.Contains("Game Game_SM RUN", Play.Run("state"));
 
         Play.Run("tap SelectedTrap1", "frames 10");
-        Assert.False(F<bool>(Traps, "Open"));
+        Assert.False(Play.Field<bool>(Traps, "Open"));
         Assert.False(DrakkarTime.Pause);
-        Assert.Equal(0, F<int[]>(Traps, "selectionOrder")[0]);
+        Assert.Equal(0, Play.Field<int[]>(Traps, "selectionOrder")[0]);
         Assert.Contains("SelectedTrap \"3\" frame=32", Play.Run("screen"));
 
         Play.Run("tap TrapDrawer", "frames 10");
@@ -131,12 +126,12 @@ public class LevelTests
     {
         Level();
         Play.Run("msg Game Add_Bat", "msg Game Add_Pistol");
-        GUIDrawerControl weapons = F<GUIDrawerControl>(Hero, "WeaponGUIControl");
-        Assert.Equal(WeaponType.GUN, F<WeaponType>(Hero.Weapons, "CurrentWeaponType"));
+        GUIDrawerControl weapons = Play.Field<GUIDrawerControl>(Hero, "WeaponGUIControl");
+        Assert.Equal(WeaponType.GUN, Play.Field<WeaponType>(Hero.Weapons, "CurrentWeaponType"));
         weapons.CanBeOpened = true; // the hero keeps this drawer shut; opened here to reach its pick
         Play.Run("touch 1198 43", "drag 1198 90", "frames 20", "release", "tap SelectedWeapon1", "frames 10");
-        Assert.Equal(0, F<int[]>(weapons, "selectionOrder")[0]);
-        Assert.Equal(WeaponType.CUT, F<WeaponType>(Hero.Weapons, "CurrentWeaponType"));
+        Assert.Equal(0, Play.Field<int[]>(weapons, "selectionOrder")[0]);
+        Assert.Equal(WeaponType.CUT, Play.Field<WeaponType>(Hero.Weapons, "CurrentWeaponType"));
     }
 
     [Fact]
@@ -155,9 +150,9 @@ public class LevelTests
     {
         Level();
         Play.Run("msg WEREWOLF hit", "frames 54", "msg WEREWOLF hit"); // 1.9 s apart
-        Assert.Equal(2, F<int>(Game_SC.instance, "currentCombo"));
+        Assert.Equal(2, Play.Field<int>(Game_SC.instance, "currentCombo"));
         Play.Run("frames 63", "msg WEREWOLF hit"); // 2.2 s apart: starts over, not shown
-        Assert.Equal(1, F<int>(Game_SC.instance, "currentCombo"));
+        Assert.Equal(1, Play.Field<int>(Game_SC.instance, "currentCombo"));
         Assert.False(Hud("Combo").enable);
         Play.Run("msg WEREWOLF hit");
         Assert.Equal("x2", Hud("Combo").Text);

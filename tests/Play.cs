@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Drakkar;
 
@@ -32,4 +33,15 @@ static class Play
         foreach (string c in commands) output += Host.Run(c);
         return output;
     }
+
+    const BindingFlags All = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+    /// <summary>A field of a game object, private ones too (as the inspector shows it).</summary>
+    public static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, All).GetValue(o);
+
+    public static float Energy(PuppetProperties p) => Field<float>(p, "CurrentEnergy");
+
+    public static void SetField(object o, string name, object value) => o.GetType().GetField(name, All).SetValue(o, value);
+
+    public static void SetEnergy(PuppetProperties p, float e) => SetField(p, "CurrentEnergy", e);
 }
