@@ -134,7 +134,7 @@ namespace Drakkar
                 foreach (ClipSpeed c in Clips)
                 {
                     AnimationState s = a[c.Clip];
-                    if (s != null && s.enabled) speed += c.Speed * s.weight;
+                    if (s != null && s.enabled) speed += c.Speed * s.weight * s.speed;
                 }
             }
             Vector3 v = transform.rotation * Vector3.Scale(MoveVectorScale, new Vector3(0f, 0f, speed)) * MoveScale;

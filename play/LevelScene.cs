@@ -121,7 +121,10 @@ public static class LevelScene
         });
         for (int i = 0; i < 5; i++) Pickup(BONUS_TYPE.COIN, V(5 + i, 0.5f, 0));
         Pickup(BONUS_TYPE.HEALTH, V(8, 0.5f, 2));
-        Pickup(gifts[(level - 1) % gifts.Length], V(11, 0.5f, 0));
+        BONUS_TYPE gift = gifts[(level - 1) % gifts.Length];
+        Pickup(gift, V(11, 0.5f, 0));
+        // The freeze comes with a blade to shatter what it freezes.
+        if (gift == BONUS_TYPE.FREEZE) Pickup(BONUS_TYPE.KATANA, V(11, 0.5f, 2));
         Pickup(BONUS_TYPE.KEY, V(12, 0.5f, 0));
 
         GameObject sentry = Puppet((PUPPET_TYPE)((level - 1) / 10 * 4), FISTS, V(16, 0, 0), true);
@@ -272,8 +275,6 @@ public static class LevelScene
         freezeFrag = Fx("FreezeFrag");
         explosion = Explosion("Explosion", true);
         blast = Explosion("Blast", false);
-        // The bazooka's: fire counts as damage per second (times the frame's time), so 600 is 20 a blast.
-        blast.GetComponent<Impact>().damage.BaseDamage = 600;
         missile = Missile("Missile", 8f, explosion);
         coin = Engine.Prefab(Pickup(BONUS_TYPE.COIN, Vector3.zero));
         health = Engine.Prefab(Pickup(BONUS_TYPE.HEALTH, Vector3.zero));
@@ -299,7 +300,7 @@ public static class LevelScene
             Loop(Clip("Energy", 1f)), Clip("Fire1", 0.3f), Loop(Clip("IdleGun", 1f)), Loop(Clip("RunGun", 0.8f)));
         foreach (string a in new[] { "Att1", "Att2", "Att3", "Att4", "Att5" }) anim.AddClip(Clip(a, 0.5f, Msg(0.1f, "Won"), Msg(0.35f, "Woff")), a);
         foreach (string h in Charlie_SC.HitAnims) anim.AddClip(Clip(h, 0.4f), h);
-        With<RootMove>(go, r => r.Clips = Speeds("Run", 5f, "RunGun", 5f, "Energy", 0f));
+        With<RootMove>(go, r => r.Clips = Speeds("Run", 5f, "RunGun", 5f, "Energy", 0f, "JumpA", 5f, "Flip", 5f, "JumpC", 5f));
 
         With<Charlie_SC>(go, c =>
         {
@@ -711,7 +712,8 @@ public static class LevelScene
         With<SphereCollider>(go, c => { c.isTrigger = true; c.radius = 1.5f; });
         With<Impact>(go, i =>
         {
-            i.damage = new Damage { Type = DAMAGE_TYPE.FIRE, BaseDamage = 20, KnockBack = 5 };
+            // Fire counts as damage per second (times the frame's time), so 600 is 20 a blast.
+            i.damage = new Damage { Type = DAMAGE_TYPE.FIRE, BaseDamage = 600, KnockBack = 5 };
             i.CallSequencer = "Rumble";
             i.HarmPlayer = harmsHero;
         });
@@ -763,7 +765,7 @@ public static class LevelScene
         return new GroundColl
         {
             CollisionLayers = Mask("Floor", "Dynamics", "Pushable", "Destroyable"), GroundCollisionLayers = Mask("Floor"),
-            UnstableGround = Mask("Dynamics"), GroundCollisionOffset = 0.2f,
+            UnstableGround = Mask("Dynamics", "Puppets"), GroundCollisionOffset = 0.2f,
         };
     }
 

@@ -492,9 +492,7 @@ public class Charlie_SC : State_Controller {
 				// not jitter direction.
 				if (sqrPos > 5f) {
 					PadScale = Mathf.InverseLerp(0,PadBaseSize,pos.magnitude);
-					vv2.y *= -1;
-					// 57.29578 is degrees per radian; y is flipped because screen y and forward
-					// run opposite ways.
+					// 57.29578 is degrees per radian; touch y runs up, as forward does.
 					PadDir = Mathf.Atan2(vv2.x, vv2.y)*57.29578f;
 					
 					}
@@ -638,7 +636,6 @@ public class Charlie_SC : State_Controller {
 					// drag direction.
 					if (sqrAtt > 10f) {
 						AttackScale = 1f;
-						vv2.y *= -1f;
 						AttackDir = Mathf.Atan2(vv2.x,vv2.y)*57.29578f;
 						}
 						

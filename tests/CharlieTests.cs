@@ -30,9 +30,11 @@ public class CharlieTests
     public void TouchPadAndStickMoveTheHero()
     {
         Play.Start("Level 1");
-        Play.Run("frames 10", "touch 200 200", "drag 300 200", "frames 20");
+        // A drag up and right runs away from the camera and right, as the stick does.
+        Play.Run("frames 10", "touch 200 200", "drag 300 300", "frames 20");
         Assert.Contains("Pad", Play.Run("screen"));
-        Assert.True(Hero.transform.position.x > 1.5f);
+        Assert.True(Hero.transform.position.x > 1f);
+        Assert.True(Hero.transform.position.z > 1f);
         Play.Run("release");
         float x = Hero.transform.position.x;
         Play.Run("frames 10");
@@ -48,10 +50,14 @@ public class CharlieTests
     public void SpaceJumpsThenFlipsAndLands()
     {
         Play.Start("Level 1");
-        Play.Run("frames 10", "key Space");
+        // A running jump carries the hero on.
+        Play.Run("frames 10", "touch 200 200", "drag 300 200", "key Space");
         Assert.Equal(Charlie_SM.STATES.JUMP, HeroState);
         Assert.True(Hero.transform.position.y > 0.2f);
-        Play.Run("frames 3", "key Space");
+        float x = Hero.transform.position.x;
+        Play.Run("frames 3");
+        Assert.True(Hero.transform.position.x > x + 0.3f);
+        Play.Run("key Space");
         Assert.Equal(Charlie_SM.STATES.FLIP, HeroState);
         // No third jump in the air.
         Play.Run("key Space");
@@ -194,13 +200,18 @@ public class CharlieTests
     }
 
     [Fact]
-    public void TheHeroSlidesOffACorpse()
+    public void TheHeroSlidesOffACorpseAndAPuppet()
     {
         Play.Start("Level 1");
         Play.Run("frames 10");
         D_MainSpawner.spawn("WEREWOLFRagdoll", Hero.transform);
         Play.Run("frames 30");
         Assert.True(Hero.transform.position.z > 0.5f);
+        Assert.InRange(Hero.transform.position.y, -0.05f, 0.05f);
+
+        Hero.transform.position = Puppet("FRANKIE").transform.position + Vector3.up * 1.9f;
+        Play.Run("frames 60");
+        Assert.Equal(Charlie_SM.STATES.RUN, HeroState);
         Assert.InRange(Hero.transform.position.y, -0.05f, 0.05f);
     }
 }

@@ -125,7 +125,8 @@ public class FightTests
     public void FreezeStopsOnlyThisLevelsPuppetsForTenSeconds()
     {
         Start("Level 8");
-        Play.Run("walk Exit", "frames 30", "tap Continue", "frames 30", "walk FREEZE", "frames 20");
+        // Dropped back at the start, with the sentry running after the hero.
+        Play.Run("walk Exit", "frames 30", "tap Continue", "frames 30", "walk FREEZE", "frames 20", "walk Tutorial", "frames 10");
         Assert.Equal("Level 9", Application.loadedLevelName);
         Play.Run("msg Charlie SetTrap");
         Puppet_SC wolf = P("WEREWOLF"), frankie = P("FRANKIE");
@@ -134,10 +135,13 @@ public class FightTests
         // The puppets of level 8 are gone from the command.
         Assert.Equal(2, Player.CommandResponses);
         Assert.Equal(2f, Player.SaveGame.TrapsInfo[2].Ammo);
-        // A frozen puppet next to the hero does not strike.
+        // A frozen puppet caught running stays put, and next to the hero it does not strike.
+        Vector3 at = wolf.transform.position;
+        Hero.transform.position = at + Vector3.left;
         float energy = Play.Energy(Hero.Properties);
         Play.Run("frames 120");
         Assert.Equal(energy, Play.Energy(Hero.Properties));
+        Assert.True(Vector3.Distance(at, wolf.transform.position) < 0.1f);
         Play.Run("frames 200");
         Assert.False((bool)Play.Field<object>(wolf, "frozen"));
         Assert.NotEqual(Puppet_SM.STATES.FROZEN, S(frankie));
