@@ -106,6 +106,7 @@ public static class Player
     public static void Save()
     {
         Write(SaveFile, SaveGame);
+        SaveAchievements();
     }
 
     public static void SaveSurvival()

@@ -61,6 +61,15 @@ public class PlayerTests : IDisposable
     }
 
     [Fact]
+    public void SaveAloneKeepsTheAchievementsEarned()
+    {
+        Player.Notify_BossDefeated();
+        Player.Save();
+        Player.Load();
+        Assert.True(Achievements.achievements[(int)ACHIEVEMENTS.boss_1]);
+    }
+
+    [Fact]
     public void TenthBoxUnlocksBox1OnceAndSendsItOnce()
     {
         string id = Achievements.GiD[(int)ACHIEVEMENTS.box_1];
