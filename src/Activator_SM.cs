@@ -85,6 +85,7 @@ public class Activator_SM : StateMachine<Activator_SC>
     {
         Game_SC.instance.HideGearBalloon();
         if (sc.NeedsKey) Charlie_SC.instance.CurrentKey = string.Empty;
+        if (sc.NeedsKey) Player.Notify_Gear();
         sc.InCinematic = true;
         Game_SC.GameplayOn = false;
 

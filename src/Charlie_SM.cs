@@ -271,7 +271,7 @@ public class Charlie_SM : StateMachine<Charlie_SC>
         sc._rigidbody.velocity = v;
         sc._animation.CrossFade(anim, Charlie_SC.ANIMCROSSFADE);
         Sound(sc.Sounds.Jumps);
-        Player.SaveGame.jumps++;
+        Player.Notify_Jump();
     }
 
     private void Fall_StateEnter()
@@ -319,7 +319,7 @@ public class Charlie_SM : StateMachine<Charlie_SC>
         if (sc.shouldAttackJump)
         {
             sc.shouldAttackJump = false;
-            Player.SaveGame.jumpAttack++;
+            Player.Notify_JumpAttack();
         }
 
         // The five swings repeat while currentCombo (the damage multiplier's index) keeps growing.
@@ -510,11 +510,11 @@ public class Charlie_SM : StateMachine<Charlie_SC>
         Camera_SC.instance.SaveMode();
         Camera_SC.instance.Get_Msg("CharlieIsDead", sc);
 
-        Player.SaveGame.deaths++;
+        Player.Notify_Death();
         // P3 marks a death without a push: a fall.
         if (sc.Params.P3 != 0)
         {
-            Player.SaveGame.falls++;
+            Player.Notify_Fall();
             Sound(sc.Sounds.Falls);
         }
         else Sound(sc.Sounds.Deaths);

@@ -184,6 +184,31 @@ public static class Player
         Tiers(++SaveGame.heartsCollected, ACHIEVEMENTS.hearts_1, 10, 50, 200);
     }
 
+    public static void Notify_Jump()
+    {
+        Tiers(++SaveGame.jumps, ACHIEVEMENTS.jump_1, 10, 50, 200);
+    }
+
+    public static void Notify_JumpAttack()
+    {
+        Tiers(++SaveGame.jumpAttack, ACHIEVEMENTS.jumpAttack_1, 10, 50, 200);
+    }
+
+    public static void Notify_Fall()
+    {
+        Tiers(++SaveGame.falls, ACHIEVEMENTS.fall_1, 10, 50, 200);
+    }
+
+    public static void Notify_Death()
+    {
+        Tiers(++SaveGame.deaths, ACHIEVEMENTS.death_1, 10, 50, 200);
+    }
+
+    public static void Notify_Gear()
+    {
+        Tiers(++SaveGame.gearsSlotted, ACHIEVEMENTS.gear_1, 10, 50, 200);
+    }
+
     public static void Notify_Coin()
     {
         SaveGame.coinsCollected++;

@@ -63,6 +63,18 @@ public class CharlieTests
     }
 
     [Fact]
+    public void TheTenthJumpUnlocksJump1()
+    {
+        Play.Start("Level 1");
+        Player.SaveGame.jumps = 8;
+        Play.Run("frames 10", "key Space");
+        Assert.False(Achievements.achievements[(int)ACHIEVEMENTS.jump_1]);
+        Play.Run("frames 3", "key Space");
+        Assert.True(Achievements.achievements[(int)ACHIEVEMENTS.jump_1]);
+        Assert.False(Achievements.achievements[(int)ACHIEVEMENTS.jump_2]);
+    }
+
+    [Fact]
     public void MeleeComboHurtsAPuppet()
     {
         Play.Start("Level 1");

@@ -90,6 +90,7 @@ public class LevelObjectTests
         Assert.Contains("GUI_Main UseKey", Play.Run("frames 5", "screen"));
         Assert.Contains("Gear Activator_SM CINEMATIC", Play.Run("tap UseKey", "state"));
         Assert.Equal("", Play.Field<string>(Charlie_SC.instance, "CurrentKey"));
+        Assert.Equal(1, Player.SaveGame.gearsSlotted);
         string s = Play.Run("frames 50", "state");
         Assert.Contains("Gear Activator_SM DONE", s);
         Assert.Contains("WaveSpawner WaveSpawner_SM ON", s);
