@@ -206,7 +206,8 @@ public static class Player
 
     public static void Notify_Gear()
     {
-        Tiers(++SaveGame.gearsSlotted, ACHIEVEMENTS.gear_1, 10, 50, 200);
+        // A story level holds one gear: the tiers fall within the 30 levels.
+        Tiers(++SaveGame.gearsSlotted, ACHIEVEMENTS.gear_1, 5, 15, 30);
     }
 
     public static void Notify_Coin()
