@@ -125,6 +125,14 @@ public static class LevelScene
         Pickup(gift, V(11, 0.5f, 0));
         // The freeze comes with a blade to shatter what it freezes.
         if (gift == BONUS_TYPE.FREEZE) Pickup(BONUS_TYPE.KATANA, V(11, 0.5f, 2));
+        // A boss level adds what its fight is built for: a blade, and in the arena the freeze and
+        // the air strike (they share a slot, so one is taken after the other is spent).
+        if (level % 10 == 0)
+        {
+            Pickup(BONUS_TYPE.KATANA, V(9, 0.5f, 2));
+            Pickup(BONUS_TYPE.FREEZE, V(38, 0.5f, -4));
+            Pickup(BONUS_TYPE.AIRSTRIKE, V(42, 0.5f, -4));
+        }
         Pickup(BONUS_TYPE.KEY, V(12, 0.5f, 0));
 
         GameObject sentry = Puppet((PUPPET_TYPE)((level - 1) / 10 * 4), FISTS, V(16, 0, 0), true);
@@ -516,8 +524,10 @@ public static class LevelScene
     static Ufo_SC Boss(Vector3 at, bool last)
     {
         GameObject go = Make("Ufo", null, at, typeof(Rigidbody), typeof(BoxCollider), typeof(Ufo_SC), typeof(Ufo_SM));
-        With<Rigidbody>(go, r => r.useGravity = false);
-        With<BoxCollider>(go, c => { c.center = V(0, 1.5f, 0); c.size = V(6, 2, 6); });
+        // Drag brings a frozen chase to rest.
+        With<Rigidbody>(go, r => { r.useGravity = false; r.drag = 2f; });
+        // It hovers at 2.5: the body reaches down to the hero's blows, the legs to the floor.
+        With<BoxCollider>(go, c => { c.center = V(0, -0.5f, 0); c.size = V(6, 3, 6); });
         Transform t = go.transform, mesh = Make("MeshRoot", t, Vector3.zero).transform;
         Shape("Body", mesh, V(0, 1.5f, 0));
         Clips(go, Clip("Close", 1f), Loop(Clip("Idle", 2f)), Clip("Hit", 0.8f));
@@ -532,7 +542,8 @@ public static class LevelScene
         ufo.rotator = With<Rotator>(Make("Rotor", mesh, V(0, 2.5f, 0)), r => r.Rotation = V(0, 90, 0));
         ufo.Shield = Shape("Shield", mesh, V(0, 1.5f, 0)).gameObject;
         ufo.ShieldMaterial = ufo.Shield.GetComponent<Renderer>().sharedMaterial;
-        ufo.ShootSpot = Make("ShootSpot", mesh, V(0, 0.5f, 3)).transform;
+        // The beam leaves from the body's centre, at the hero's height, toward where he stands.
+        ufo.ShootSpot = Make("ShootSpot", mesh, V(0, -1.5f, 0)).transform;
         ufo.Portelli = new[] { Make("Hatch0", mesh, V(-2, 1, 0)).transform, Make("Hatch1", mesh, V(2, 1, 0)).transform };
         ufo.SpawnPoints = new[] { Make("SpawnPoint0", t, V(-4, 0, 2)).transform, Make("SpawnPoint1", t, V(4, 0, 2)).transform };
         ufo.Spawnables = new[] { FISTS, ARMED };
@@ -553,7 +564,7 @@ public static class LevelScene
         ufo.LegsController = new BossPart_SC[3];
         for (int i = 0; i < 3; i++)
         {
-            GameObject leg = Box("Leg" + i, mesh, V(2 * (i - 1), 0.5f, i == 1 ? -2 : 1), V(0.8f, 1.5f, 0.8f), 11, false, typeof(Rigidbody), typeof(BossPart_SC), typeof(BossPart_SM));
+            GameObject leg = Box("Leg" + i, mesh, V(2 * (i - 1), -2.5f, i == 1 ? -2 : 1), V(0.8f, 3f, 0.8f), 11, false, typeof(Rigidbody), typeof(BossPart_SC), typeof(BossPart_SM));
             With<Rigidbody>(leg, r => r.isKinematic = true);
             Shape("LegMesh", leg.transform, Vector3.zero);
             ufo.Legs[i] = leg;

@@ -11,11 +11,6 @@ public class BossTests
         return (Ufo_SM.STATES)Ufo_SC.instance.current_state;
     }
 
-    static void Cut(State_Controller target)
-    {
-        new Damage { Type = DAMAGE_TYPE.CUT, BaseDamage = 100 }.SendHit(target, Charlie_SC.instance, null);
-    }
-
     /// <summary>Saves the progress the menu reads, then opens the world's tenth level from the level select.</summary>
     static string FromLevelSelect(int world)
     {
@@ -26,13 +21,23 @@ public class BossTests
         return Play.Run("frames 30", "tap Play", "tap Story", "tap 10", "frames 30", "state");
     }
 
+    // The hero steps in on the floor beside the target (x from it) and swings at it twice.
+    static void Swing(Transform target, float from)
+    {
+        Charlie_SC.instance.transform.position = new Vector3(target.position.x + from, 0, target.position.z);
+        Play.Run("pad stick 1 0", "pad stick 0 0", "pad X", "pad X", "frames 20");
+    }
+
     [Theory]
     [InlineData(0, "scene Main Menu", "MainMenu_SM LEVELS", "World=1")]
     [InlineData(2, "scene Ending", "scene Ending", "World=2")]
-    public void BossRisesTakesFreezeStrikeAndCutsDiesAndEndsTheWorld(int world, string scene, string shown, string worldSaved)
+    public void BossRisesBeamsIsFrozenStruckAndCutDownAndEndsTheWorld(int world, string scene, string shown, string worldSaved)
     {
         Assert.Contains("scene Level " + (world * 10 + 10), FromLevelSelect(world));
         Ufo_SC ufo = Ufo_SC.instance;
+        Charlie_SC hero = Charlie_SC.instance;
+        DrakkarJoypad.Controls_Shown = true;
+        Play.Run("pad", "walk KATANA", "frames 20");
         Assert.Contains("Ufo Ufo_SM INIT", Play.Run("state"));
         Assert.Equal(20f, ufo.transform.position.y);
 
@@ -40,22 +45,29 @@ public class BossTests
         Assert.Equal(2.5f, ufo.transform.position.y, 2);
         Assert.Equal(Ufo_SM.STATES.APROACHING, State());
 
-        Player.FreezeCommand();
+        // Within its reach its beam finds the hero; out of it, it chases him.
+        hero.transform.position = ufo.transform.position + new Vector3(-6, -2.5f, 0);
+        for (int i = 0; i < 60 && Play.Energy(hero.Properties) == 100f; i++) Play.Run("frames 5");
+        Assert.Equal(Ufo_SM.STATES.ATTACK, State());
+        hero.transform.position += new Vector3(-12, 0, 0);
+        for (int i = 0; i < 60 && State() != Ufo_SM.STATES.APROACHING; i++) Play.Run("frames 5");
+
+        // The arena's freeze stops it where it is; its air strike hits the legs.
+        Play.Run("walk FREEZE", "msg Charlie SetTrap");
         Assert.Equal(Ufo_SM.STATES.FROZEN, State());
-        // The strike's missiles, launched around the hero (put within their range), home on the legs.
-        Charlie_SC.instance.transform.position = ufo.transform.position + new Vector3(-8, -2.5f, 0);
-        Player.AirStrikeCommand();
-        Play.Run("frames 60");
-        // The strike's blow (40, frozen 52) leaves little for a light cut (20, frozen 26) on a 60 leg.
-        new Damage { Type = DAMAGE_TYPE.CUT, BaseDamage = 20 }.SendHit(ufo.LegsController[1], Charlie_SC.instance, null);
-        Assert.False(ufo.Legs[1].activeSelf);
-        foreach (BossPart_SC leg in ufo.LegsController.Where(l => l.gameObject.activeSelf)) Cut(leg);
+        Vector3 at = ufo.transform.position;
+        Play.Run("walk AIRSTRIKE", "msg Charlie SetTrap", "frames 60");
+        Assert.True(Vector3.Distance(at, ufo.transform.position) < 0.1f);
+        Assert.Contains(ufo.LegsController, l => !l.gameObject.activeSelf || Play.Energy(l.Properties) < 60f);
+        // The blade reaches the legs, standing on the floor, then the body.
+        foreach (GameObject leg in ufo.Legs)
+            for (int i = 0; i < 6 && leg.activeSelf; i++) Swing(leg.transform, -1f);
         Assert.All(ufo.Legs, l => Assert.False(l.activeSelf));
         Assert.Equal(10, ufo.gameObject.layer);
 
         // The body takes hits one second after the third leg.
         Play.Run("frames 40");
-        for (int i = 0; i < 5 && State() != Ufo_SM.STATES.DEAD; i++) Cut(ufo);
+        for (int i = 0; i < 12 && State() != Ufo_SM.STATES.DEAD; i++) Swing(ufo.transform, -3.5f);
         Assert.Equal(Ufo_SM.STATES.DEAD, State());
         Assert.Contains("Ufo Ufo_SM OUTRO", Play.Run("frames 40", "state"));
         Assert.Contains("GUI_Results Continue", Play.Run("frames 120", "screen"));
