@@ -453,6 +453,8 @@ public class Game_SC : State_Controller  {
                 AudioManager.SetTypeVolume(SoundFX.TYPE.MUSIC, 1.0F );
                 AudioManager.SetTypeVolume(SoundFX.TYPE.SOUND, 1.0F );
                 AudioManager.SetTypeVolume(SoundFX.TYPE.AMBIENCE, 1.0F );
+                _audioM.SetVolume(0, 1.0F);
+                _audioM.SetVolume(1, 1.0F);
                 }
                 
             // On resume the Shield controller settings are set again when it was the active pad at

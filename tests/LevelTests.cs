@@ -208,6 +208,8 @@ public class LevelTests
         Assert.Equal(0.3f, Music.volume); // the pause menu's level
         Play.Run("tap Resume");
         Assert.Equal(1f, Music.volume);
+        // The level's own channels (coin, heart, refill) sound again.
+        Assert.All(GameObject.Find("Game").GetComponents<AudioSource>(), a => Assert.Equal(1f, a.volume));
 
         // Leaving outside play (here the pause menu) changes nothing.
         Play.Run("key Escape", "pause");
