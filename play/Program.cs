@@ -145,8 +145,9 @@ public static class Host
         return D_DrakkarGUI.Table.Values.Where(g => g && g.Visible).SelectMany(g => g.Sprites).Where(s => s.enable);
     }
 
-    // "pad" plugs a pad in or pulls it out; "pad <button>" presses one for a frame; "pad stick|look
-    // <x> <y>" holds a stick there; "pad L2|R2 <v>" holds a trigger.
+    // "pad" plugs a pad in or pulls it out; "pad <name>" does so with a pad the engine lists by that
+    // name (e.g. "pad shield"); "pad <button>" presses one for a frame; "pad stick|look <x> <y>"
+    // holds a stick there; "pad L2|R2 <v>" holds a trigger.
     static string Pad(string[] a)
     {
         Moga_ControllerManager m = Moga_ControllerManager.instance;
@@ -156,6 +157,13 @@ public static class Host
             Moga_ControllerManager.Connect(pad);
             Engine.Frames(After);
             return "pad " + (pad ? "connected" : "lost") + "\n";
+        }
+        if (a.Length == 2 && !a[1].Contains('+') && !padButtons.Any(b => b.Equals(a[1], StringComparison.OrdinalIgnoreCase)))
+        {
+            bool on = !Input.GetJoystickNames().Contains(a[1]);
+            Input.SetJoystickNames(on ? new[] { a[1] } : new string[0]);
+            Engine.Frames(After);
+            return "pad " + a[1] + (on ? " connected" : " lost") + "\n";
         }
         if (a.Length > 2)
         {
