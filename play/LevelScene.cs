@@ -156,6 +156,9 @@ public static class LevelScene
         With<CheckDeadActivation>(spikes, c => c.CheckList = new[] { sentry, sleeper });
         GameObject zone = Box("CameraZone", null, V(30, 1, 0), V(4, 3, 6), 0, true, typeof(CustomCameraTrigger));
         Make("Camera", zone.transform, V(0, 4, -6));
+        // Past the zone the camera follows the hero again; by the exit it looks down, backs off or holds a view, by level.
+        CameraMode("Normal", V(33, 1, 0));
+        CameraMode(new[] { "Vertical", "Backward", "Pivot" }[level % 3], V(75, 1, 0));
         Transform target = Make("TeleportTarget", null, V(60, 0, 0)).transform;
         With<Teleport>(Box("Teleport", null, V(50, 1, 0), V(1.5f, 3, 3), 0, true), t =>
         {
@@ -596,6 +599,14 @@ public static class LevelScene
         go.GetComponent<Bonus>().Type = type;
         go.AddComponent<Renderer>().sharedMaterial = Mat(type.ToString());
         return go;
+    }
+
+    /// <summary>A zone that sends the camera its mode as the hero enters; a pivot's view looks on along the way.</summary>
+    static void CameraMode(string mode, Vector3 at)
+    {
+        GameObject go = Box(mode + "Zone", null, at, V(1, 3, 6), 0, true, typeof(CameraModeTrigger));
+        go.GetComponent<CameraModeTrigger>().Mode = mode;
+        if (mode == "Pivot") Make("Camera", go.transform, V(2, 3, -8)).transform.rotation = Quaternion.Euler(15, 0, 0);
     }
 
     /// <summary>A crate: hits flash it, breaking it drops a coin or a heart and wakes a puppet.</summary>

@@ -157,24 +157,27 @@ public class LevelObjectTests
     [Fact]
     public void TeleportCameraZoneAndCameraModes()
     {
-        Play.Start("Level 1");
+        Play.Start("Level 2");
         Transform rig = Camera_SC.instance.transform, dolly = Camera_SC.instance.Config.Dolly;
         Assert.Contains("CameraRig Camera_SM FOLLOW_CHARLIE_CUSTOM", Play.Run("frames 5", "walk CameraZone", "state"));
         Assert.Equal(GameObject.Find("CameraZone").transform.Find("Camera").position, rig.position);
-
-        // A pivot view, then a follow mode: the dolly gets back its play offset and rotation.
-        Assert.Contains("CameraRig Camera_SM PIVOT", Play.Run("msg CameraRig Pivot", "state"));
-        Assert.NotEqual(Quaternion.identity, dolly.localRotation);
-        Assert.Contains("CameraRig Camera_SM FOLLOW_CHARLIE_VERTICAL", Play.Run("msg CameraRig Vertical", "state"));
-        Assert.Equal(Quaternion.identity, dolly.localRotation);
-        Assert.Equal(Camera_SC.instance.Config.PlayDolly, dolly.localPosition);
+        // Past the zone the camera follows again, so a teleport brings it to the hero.
+        Assert.Contains("CameraRig Camera_SM FOLLOW_CHARLIE\n", Play.Run("walk NormalZone", "state"));
 
         string s = Play.Run("walk Cave", "state");
         Vector3 cave = GameObject.Find("CaveTarget").transform.position;
         Assert.Equal(cave, Charlie_SC.instance.transform.position);
         Assert.Equal(cave, rig.position);
-        Assert.Contains("CameraRig Camera_SM FOLLOW_CHARLIE_VERTICAL", s);
+        Assert.Contains("CameraRig Camera_SM FOLLOW_CHARLIE\n", s);
         Assert.Equal("TransylvaniaCave", Get<AudioSource>("Music").clip.name);
+
+        // A pivot view, then a follow mode: the dolly gets back its play offset and rotation.
+        Assert.Contains("CameraRig Camera_SM PIVOT", Play.Run("walk PivotZone", "state"));
+        Assert.Equal(GameObject.Find("PivotZone").transform.Find("Camera").position, rig.position);
+        Assert.NotEqual(Quaternion.identity, dolly.localRotation);
+        Assert.Contains("CameraRig Camera_SM FOLLOW_CHARLIE_VERTICAL", Play.Run("msg CameraRig Vertical", "state"));
+        Assert.Equal(Quaternion.identity, dolly.localRotation);
+        Assert.Equal(Camera_SC.instance.Config.PlayDolly, dolly.localPosition);
     }
 
     [Fact]
