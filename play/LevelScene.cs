@@ -102,6 +102,9 @@ public static class LevelScene
             WaveSpawner_SC arena = Waves(V(0, 0, 0), survivalWaves, new State_Controller[0]);
             arena.SurvivalMaxRepeat = 3;
             With<CheckDeadActivation>(arena.gameObject, c => c.CheckList = new GameObject[0]);
+            // Arms to score with: a blade (cuts, combos) and an energy weapon (frags) with its refill.
+            BONUS_TYPE[] arms = { BONUS_TYPE.KATANA, BONUS_TYPE.ENERGY_PLASMA, BONUS_TYPE.RECHARGE_ENERGY };
+            for (int i = 0; i < arms.Length; i++) Pickup(arms[i], V(2 + 2 * i, 0.5f, -2));
             return;
         }
 
