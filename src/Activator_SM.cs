@@ -13,8 +13,6 @@ public class Activator_SM : StateMachine<Activator_SC>
         NUM_STATES
     }
 
-    private bool balloonShown;
-
     void Awake()
     {
         Init_StateMachine((byte)STATES.NUM_STATES, (byte)STATES.IDLE);
@@ -34,7 +32,6 @@ public class Activator_SM : StateMachine<Activator_SC>
         Set_State_Event(SM_STATE_EVENT.ENTER, () =>
         {
             Charlie_SC.instance.CurrentActivator = sc;
-            balloonShown = false;
         });
         Set_State_Event(SM_STATE_EVENT.UPDATE, Ready_StateUpdate);
         // The hero's machine sends "UseKey" when the balloon's button (or the pad's) is pressed.
@@ -71,14 +68,10 @@ public class Activator_SM : StateMachine<Activator_SC>
     void Ready_StateUpdate()
     {
         // Guarded, or paused (a pause hides the HUD): no balloon, and it is shown again after.
-        if (sc.guards > 0 || !Game_SC.GameplayOn)
-        {
-            balloonShown = false;
-            return;
-        }
+        if (sc.guards > 0 || !Game_SC.GameplayOn) return;
 
-        if (!balloonShown) Game_SC.instance.ShowGearBalloon(sc.HasKey);
-        balloonShown = true;
+        // Every frame, so the balloon follows the hero's head as the camera moves.
+        Game_SC.instance.ShowGearBalloon(sc.HasKey);
     }
 
     void Cinematic_StateEnter()

@@ -214,8 +214,8 @@ public class Game_SC : State_Controller  {
       // mode.
       if (DrakkarJoypad.JoyPad)  s_B.SetEnable(HasKey);
       
-      // Places the balloon over the character's head in GUI space; it is set once here, not
-      // tracked per frame.
+      // Places the balloon over the character's head in GUI space; the activator calls this every
+      // frame, so it follows the head.
       s_Fumetto.DrivenBy.Driver.localPosition = D_DrakkarGUI.MainGUI.ConvertToGUIPosition(Charlie_SC.instance.Head, Camera_SC.instance.maincamera );
       
       

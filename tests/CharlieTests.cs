@@ -188,7 +188,9 @@ public class CharlieTests
     {
         Play.Start("Level 1");
         Assert.Contains("CameraRig Camera_SM FOLLOW_CHARLIE_CUSTOM", Play.Run("frames 10", "walk CameraZone", "state"));
-        Play.Run("walk KEY", "msg Gear free", "msg Gear free", "walk Gear", "frames 10");
+        Play.Run("walk KEY", "msg Gear free", "msg Gear free", "walk Gear", "frames 60");
+        // Over the hero's head, which the camera keeps mid-screen.
+        Assert.InRange(D_DrakkarGUI.MainGUI.GetSprite("UseKey").GetPixelPosition().x, 600f, 680f);
         Assert.Contains("Gear Activator_SM CINEMATIC", Play.Run("tap UseKey", "state"));
         Assert.Contains("Gear Activator_SM DONE", Play.Run("frames 100", "state"));
     }

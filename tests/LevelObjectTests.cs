@@ -87,7 +87,7 @@ public class LevelObjectTests
         Assert.Contains("Gear Activator_SM READY", Play.Run("walk Gear", "state"));
         Assert.DoesNotContain("GUI_Main UseKey", Play.Run("screen"));
         KillGuards();
-        Assert.Contains("GUI_Main UseKey", Play.Run("frames 5", "screen"));
+        Assert.Contains("GUI_Main UseKey", Play.Run("frames 60", "screen"));
         Assert.Contains("Gear Activator_SM CINEMATIC", Play.Run("tap UseKey", "state"));
         Assert.Equal("", Play.Field<string>(Charlie_SC.instance, "CurrentKey"));
         string s = Play.Run("frames 50", "state");
@@ -240,7 +240,7 @@ public class LevelObjectTests
         Play.Start("Level 1");
         Play.Run("frames 5", "walk KEY");
         KillGuards();
-        Play.Run("walk Gear", "frames 5", "tap UseKey", "frames 50");
+        Play.Run("walk Gear", "frames 60", "tap UseKey", "frames 50");
         WaveSpawner_SC waves = Get<WaveSpawner_SC>("WaveSpawner");
         Camera main = Camera_SC.instance.maincamera;
         Assert.True(GameObject.Find("_intro").GetComponent<Camera>().enabled);
