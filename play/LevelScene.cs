@@ -102,6 +102,9 @@ public static class LevelScene
             WaveSpawner_SC arena = Waves(V(0, 0, 0), survivalWaves, new State_Controller[0]);
             arena.SurvivalMaxRepeat = 3;
             With<CheckDeadActivation>(arena.gameObject, c => c.CheckList = new GameObject[0]);
+            // Arms to score with: a blade (cuts, combos) and an energy weapon (frags) with its refill.
+            BONUS_TYPE[] arms = { BONUS_TYPE.KATANA, BONUS_TYPE.ENERGY_PLASMA, BONUS_TYPE.RECHARGE_ENERGY };
+            for (int i = 0; i < arms.Length; i++) Pickup(arms[i], V(2 + 2 * i, 0.5f, -2));
             return;
         }
 
@@ -134,6 +137,10 @@ public static class LevelScene
             Pickup(BONUS_TYPE.AIRSTRIKE, V(42, 0.5f, -4));
         }
         Pickup(BONUS_TYPE.KEY, V(12, 0.5f, 0));
+        // A gun or an energy weapon has its refill past the gear.
+        string gift = gifts[(level - 1) % gifts.Length].ToString();
+        if (Array.Exists(guns, g => g.ToUpper() == gift)) Pickup(BONUS_TYPE.RECHARGE_GUN, V(22, 0.5f, 0));
+        if (gift.StartsWith("ENERGY_")) Pickup(BONUS_TYPE.RECHARGE_ENERGY, V(22, 0.5f, 0));
 
         GameObject sentry = Puppet((PUPPET_TYPE)((level - 1) / 10 * 4), FISTS, V(16, 0, 0), true);
         GameObject sleeper = Puppet((PUPPET_TYPE)((level - 1) / 10 * 4 + 1), ARMED, V(18, 0, 2), false);
@@ -163,6 +170,9 @@ public static class LevelScene
         With<CheckDeadActivation>(spikes, c => c.CheckList = new[] { sentry, sleeper });
         GameObject zone = Box("CameraZone", null, V(30, 1, 0), V(4, 3, 6), 0, true, typeof(CustomCameraTrigger));
         Make("Camera", zone.transform, V(0, 4, -6));
+        // Past the zone the camera follows the hero again; by the exit it looks down, backs off or holds a view, by level.
+        CameraMode("Normal", V(33, 1, 0));
+        CameraMode(new[] { "Vertical", "Backward", "Pivot" }[level % 3], V(75, 1, 0));
         Transform target = Make("TeleportTarget", null, V(60, 0, 0)).transform;
         With<Teleport>(Box("Teleport", null, V(50, 1, 0), V(1.5f, 3, 3), 0, true), t =>
         {
@@ -604,6 +614,14 @@ public static class LevelScene
         go.GetComponent<Bonus>().Type = type;
         go.AddComponent<Renderer>().sharedMaterial = Mat(type.ToString());
         return go;
+    }
+
+    /// <summary>A zone that sends the camera its mode as the hero enters; a pivot's view looks on along the way.</summary>
+    static void CameraMode(string mode, Vector3 at)
+    {
+        GameObject go = Box(mode + "Zone", null, at, V(1, 3, 6), 0, true, typeof(CameraModeTrigger));
+        go.GetComponent<CameraModeTrigger>().Mode = mode;
+        if (mode == "Pivot") Make("Camera", go.transform, V(2, 3, -8)).transform.rotation = Quaternion.Euler(15, 0, 0);
     }
 
     /// <summary>A crate: hits flash it, breaking it drops a coin or a heart and wakes a puppet.</summary>

@@ -214,8 +214,8 @@ public class Game_SC : State_Controller  {
       // mode.
       if (DrakkarJoypad.JoyPad)  s_B.SetEnable(HasKey);
       
-      // Places the balloon over the character's head in GUI space; it is set once here, not
-      // tracked per frame.
+      // Places the balloon over the character's head in GUI space; the activator calls this every
+      // frame, so it follows the head.
       s_Fumetto.DrivenBy.Driver.localPosition = D_DrakkarGUI.MainGUI.ConvertToGUIPosition(Charlie_SC.instance.Head, Camera_SC.instance.maincamera );
       
       
@@ -453,6 +453,8 @@ public class Game_SC : State_Controller  {
                 AudioManager.SetTypeVolume(SoundFX.TYPE.MUSIC, 1.0F );
                 AudioManager.SetTypeVolume(SoundFX.TYPE.SOUND, 1.0F );
                 AudioManager.SetTypeVolume(SoundFX.TYPE.AMBIENCE, 1.0F );
+                _audioM.SetVolume(0, 1.0F);
+                _audioM.SetVolume(1, 1.0F);
                 }
                 
             // On resume the Shield controller settings are set again when it was the active pad at
