@@ -138,9 +138,8 @@ public static class LevelScene
         }
         Pickup(BONUS_TYPE.KEY, V(12, 0.5f, 0));
         // A gun or an energy weapon has its refill past the gear.
-        string gift = gifts[(level - 1) % gifts.Length].ToString();
-        if (Array.Exists(guns, g => g.ToUpper() == gift)) Pickup(BONUS_TYPE.RECHARGE_GUN, V(22, 0.5f, 0));
-        if (gift.StartsWith("ENERGY_")) Pickup(BONUS_TYPE.RECHARGE_ENERGY, V(22, 0.5f, 0));
+        if (Array.Exists(guns, g => g.ToUpper() == gift.ToString())) Pickup(BONUS_TYPE.RECHARGE_GUN, V(22, 0.5f, 0));
+        if (gift.ToString().StartsWith("ENERGY_")) Pickup(BONUS_TYPE.RECHARGE_ENERGY, V(22, 0.5f, 0));
 
         GameObject sentry = Puppet((PUPPET_TYPE)((level - 1) / 10 * 4), FISTS, V(16, 0, 0), true);
         GameObject sleeper = Puppet((PUPPET_TYPE)((level - 1) / 10 * 4 + 1), ARMED, V(18, 0, 2), false);
