@@ -77,8 +77,11 @@ public class Activator_SM : StateMachine<Activator_SC>
     void Cinematic_StateEnter()
     {
         Game_SC.instance.HideGearBalloon();
-        if (sc.NeedsKey) Charlie_SC.instance.CurrentKey = string.Empty;
-        if (sc.NeedsKey) Player.Notify_Gear();
+        if (sc.NeedsKey)
+        {
+            Charlie_SC.instance.CurrentKey = string.Empty;
+            Player.Notify_Gear();
+        }
         sc.InCinematic = true;
         Game_SC.GameplayOn = false;
 

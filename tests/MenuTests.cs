@@ -15,7 +15,6 @@ public class MenuTests
             edit(Player.SaveGame);
             Player.Save();
             Player.SaveSurvival();
-            Player.SaveAchievements();
             Host.Start("Main Menu");
         }
         Play.Run("frames 10");

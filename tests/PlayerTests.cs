@@ -43,10 +43,10 @@ public class PlayerTests : IDisposable
         Player.SaveGame.GunsInfo[2].Possessed = true;
         Player.SaveGame.GunsInfo[2].Ammo = 30;
         Player.SurvivalSave.wave[1] = 7;
-        Achievements.achievements[(int)ACHIEVEMENTS.boss_1] = true;
+        // A boss kill's unlock, kept by Save alone (the path the results' Continue takes).
+        Player.Notify_BossDefeated();
         Player.Save();
         Player.SaveSurvival();
-        Player.SaveAchievements();
 
         Player.Load();
 
@@ -57,15 +57,6 @@ public class PlayerTests : IDisposable
         Assert.True(Player.SaveGame.GunsInfo[2].Possessed);
         Assert.Equal(30f, Player.SaveGame.GunsInfo[2].Ammo);
         Assert.Equal(7, Player.SurvivalSave.wave[1]);
-        Assert.True(Achievements.achievements[(int)ACHIEVEMENTS.boss_1]);
-    }
-
-    [Fact]
-    public void SaveAloneKeepsTheAchievementsEarned()
-    {
-        Player.Notify_BossDefeated();
-        Player.Save();
-        Player.Load();
         Assert.True(Achievements.achievements[(int)ACHIEVEMENTS.boss_1]);
     }
 
