@@ -44,7 +44,8 @@ public class SubSpawnableAttribute : Attribute
 /// [SubSpawnable] field of the scene's active objects and of the pooled prefabs themselves (fields
 /// of nested serializable classes and arrays included). A spawn takes a free (inactive) copy of the
 /// prefab, puts it back under the spawner at the target's position and rotation, activates it and
-/// restarts its State_Controller; it gives null when the prefab has no pool or every copy is in use.
+/// restarts its State_Controller; when every copy is in use the pool grows by one. It gives null only
+/// when the prefab has no pool.
 /// </summary>
 public class D_MainSpawner : MonoBehaviour
 {
@@ -85,22 +86,28 @@ public class D_MainSpawner : MonoBehaviour
     {
         List<GameObject> pool;
         if (!prefab || !pools.TryGetValue(prefab, out pool)) return null;
-        foreach (GameObject go in pool)
+        GameObject go = pool.Find(g => g && !g.activeSelf);
+        if (!go) pool.Add(go = Copy(prefab));
+        Transform t = go.transform;
+        t.parent = transform;
+        if (at)
         {
-            if (!go || go.activeSelf) continue;
-            Transform t = go.transform;
-            t.parent = transform;
-            if (at)
-            {
-                t.position = at.position;
-                t.rotation = at.rotation;
-            }
-            go.SetActive(true);
-            State_Controller sc = go.GetComponent<State_Controller>();
-            if (sc) sc.Reset();
-            return go;
+            t.position = at.position;
+            t.rotation = at.rotation;
         }
-        return null;
+        go.SetActive(true);
+        State_Controller sc = go.GetComponent<State_Controller>();
+        if (sc) sc.Reset();
+        return go;
+    }
+
+    // A copy wakes (Awake, OnEnable) when made, as a pool's copies do, then waits switched off.
+    private GameObject Copy(GameObject prefab)
+    {
+        GameObject go = (GameObject)Instantiate(prefab);
+        go.transform.parent = transform;
+        go.SetActive(false);
+        return go;
     }
 
     private void AddPool(GameObject prefab)
@@ -109,14 +116,7 @@ public class D_MainSpawner : MonoBehaviour
         List<GameObject> pool = new List<GameObject>();
         pools[prefab] = pool;
         if (!named.ContainsKey(prefab.name)) named[prefab.name] = prefab;
-        // The copies wake (Awake, OnEnable) when made, as a pool's copies do, then wait switched off.
-        for (int i = 0; i < PoolSize; i++)
-        {
-            GameObject go = (GameObject)Instantiate(prefab);
-            go.transform.parent = transform;
-            go.SetActive(false);
-            pool.Add(go);
-        }
+        for (int i = 0; i < PoolSize; i++) pool.Add(Copy(prefab));
         foreach (MonoBehaviour b in prefab.GetComponentsInChildren<MonoBehaviour>(true)) ScanFields(b, 0);
     }
 

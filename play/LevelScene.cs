@@ -462,7 +462,8 @@ public static class LevelScene
         for (int i = 0; i < 4; i++) anim.AddClip(Clip("Att" + (i + 1), 0.7f, Msg(0f, "Wset", i % 2), Msg(0.25f, "Won"), Msg(0.5f, "Woff")), "Att" + (i + 1));
         for (int i = 0; i < 2; i++) anim.AddClip(Clip("Fist" + (i + 1), 0.5f, Msg(0f, "Wset", i), Msg(0.15f, "Won"), Msg(0.35f, "Woff")), "Fist" + (i + 1));
         With<RootMove>(go, r => r.Clips = Speeds("Run", 3.5f, "JumpC", 2f));
-        With<DrakkarNav>(go, n => n.StopAtDistance = kind == RANGED ? 7f : 1.8f);
+        // A hero on its head (at its height) is out of the chase, so he slides off instead of riding it.
+        With<DrakkarNav>(go, n => { n.StopAtDistance = kind == RANGED ? 7f : 1.8f; n.LostTargetHeight = 1.5f * size; });
         // Drag keeps a boss's launch (a big one-step push out of its hatch) within the arena.
         With<Rigidbody>(go, r => r.drag = 1.5f);
 

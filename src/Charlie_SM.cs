@@ -40,6 +40,8 @@ public class Charlie_SM : StateMachine<Charlie_SC>
     public const float POST_HIT_INVULNERABILITY = 1f;
     public const float HIT_FX_TIME = 0.2f;
     public const float RESPAWN_TIME = 3f;
+    /// <summary>How far below his checkpoint the hero has fallen off the level.</summary>
+    public const float FALL_DEATH_DEPTH = 20f;
 
     // Jump input this frame (a new press) and last frame (held), so a held key jumps once.
     private bool jumpPressed;
@@ -147,6 +149,15 @@ public class Charlie_SM : StateMachine<Charlie_SC>
 
         sc.ShowHideGUI();
         if (sc.current_state == (byte)STATES.DEAD) return;
+        // Off the level: a fall death, with no push (P3).
+        if (sc._transform.position.y < sc.CheckPointPosition.y - FALL_DEATH_DEPTH)
+        {
+            sc.Params.F2 = 0f;
+            sc.Params.P3 = 1;
+            sc.Hitdirection = Vector3.zero;
+            Force_Change_State((byte)STATES.DEAD);
+            return;
+        }
 
         sc.HandleWeaponChange();
         sc.HandleTrapChange();

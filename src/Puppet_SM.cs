@@ -852,6 +852,8 @@ public class Puppet_SM:StateMachine<Puppet_SC>
     {
         sc.SetWeaponOff();
        
+        // The chase ends, so a hero who rises out of reach cannot make it "lost" and thaw it.
+        sc._drakkarNav.Navigation = false;
         sc._skin.SetSkin("Freeze");
         sc.frozen = true;
         // Speeds are backed up before zeroing so EXIT can restore them.

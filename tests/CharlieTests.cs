@@ -223,7 +223,8 @@ public class CharlieTests
         Assert.True(Hero.transform.position.z > 0.5f);
         Assert.InRange(Hero.transform.position.y, -0.05f, 0.05f);
 
-        Hero.transform.position = Puppet("FRANKIE").transform.position + Vector3.up * 1.9f;
+        // On the head of the sentry that chases him.
+        Hero.transform.position = Puppet("WEREWOLF").transform.position + Vector3.up * 1.9f;
         Play.Run("frames 60");
         Assert.Equal(Charlie_SM.STATES.RUN, HeroState);
         Assert.InRange(Hero.transform.position.y, -0.05f, 0.05f);

@@ -126,7 +126,7 @@ public class FightTests
     {
         Start("Level 8");
         // Dropped back at the start, with the sentry running after the hero.
-        Play.Run("walk Exit", "frames 30", "tap Continue", "frames 30", "walk FREEZE", "frames 20", "walk Tutorial", "frames 10");
+        Play.Run("walk Exit", "frames 30", "tap Continue", "frames 30", "walk FREEZE", "frames 20", "walk Tutorial", "frames 40");
         Assert.Equal("Level 9", Application.loadedLevelName);
         Play.Run("msg Charlie SetTrap");
         Puppet_SC wolf = P("WEREWOLF"), frankie = P("FRANKIE");
@@ -135,11 +135,13 @@ public class FightTests
         // The puppets of level 8 are gone from the command.
         Assert.Equal(2, Player.CommandResponses);
         Assert.Equal(2f, Player.SaveGame.TrapsInfo[2].Ammo);
-        // A frozen puppet caught running stays put, and next to the hero it does not strike.
+        // A frozen puppet caught running stays put, and next to the hero it does not strike; the hero
+        // dropped from above it, out of its chase for a while, does not thaw it.
         Vector3 at = wolf.transform.position;
-        Hero.transform.position = at + Vector3.left;
+        Hero.transform.position = at + Vector3.left + Vector3.up * 3f;
         float energy = Play.Energy(Hero.Properties);
         Play.Run("frames 120");
+        Assert.Equal(Puppet_SM.STATES.FROZEN, S(wolf));
         Assert.Equal(energy, Play.Energy(Hero.Properties));
         Assert.True(Vector3.Distance(at, wolf.transform.position) < 0.1f);
         Play.Run("frames 200");
@@ -202,6 +204,21 @@ public class FightTests
     }
 
     [Fact]
+    public void AFallOffTheLevelKillsCountsAFallAndRespawns()
+    {
+        Start("Level 1");
+        Play.Run("msg WEREWOLF off");
+        Hero.transform.position = new Vector3(-65f, 0f, 0f);
+        Play.Run("frames 150");
+        Assert.Equal((byte)Charlie_SM.STATES.DEAD, Hero.current_state);
+        Assert.Equal(1, Player.SaveGame.falls);
+        Assert.Contains("FOLLOW_CHARLIE_CORPSE", Play.Run("state"));
+        Play.Run("frames 200");
+        Assert.Equal((byte)Charlie_SM.STATES.RUN, Hero.current_state);
+        Assert.True(Mathf.Abs(Hero.transform.position.x) < 1f && Mathf.Abs(Hero.transform.position.y) < 0.05f);
+    }
+
+    [Fact]
     public void HitRulesComboContinuousFrozenAndKnockback()
     {
         Start("Level 1");
@@ -253,7 +270,7 @@ public class FightTests
         dies("HEALTH(Clone)", () => Hit(wolf, DAMAGE_TYPE.BLUNT, 10f, 0f, false, true));
         Assert.Equal(1, Player.SaveGame.cuts);
         Assert.Equal(4, Player.SaveGame.fragged);
-        // Every death dropped its loot, up to the pool's eight coins.
-        Assert.Equal(8, Count("COIN(Clone)"));
+        // Every death dropped its loot, the ninth past the pool's eight coins.
+        Assert.Equal(9, Count("COIN(Clone)"));
     }
 }

@@ -88,8 +88,10 @@ namespace SpawnerTests
             Assert.Same(a.transform, D_MainSpawner.instance.tr);
             GameObject b = D_MainSpawner.spawn(fx);
             Assert.True(b && b != a);
-            Assert.Null(D_MainSpawner.spawn(fx, target));
-            Assert.Same(b.transform, D_MainSpawner.instance.tr);
+            // Every copy in use: the pool grows.
+            GameObject c = D_MainSpawner.spawn(fx, target);
+            Assert.True(c && c != a && c != b);
+            Assert.Same(c.transform, D_MainSpawner.instance.tr);
             a.SetActive(false);
             Assert.Same(a, D_MainSpawner.spawn(fx, target));
 
