@@ -86,19 +86,23 @@ public class D_MainSpawner : MonoBehaviour
     {
         List<GameObject> pool;
         if (!prefab || !pools.TryGetValue(prefab, out pool)) return null;
-        GameObject go = pool.Find(g => g && !g.activeSelf);
-        if (!go) pool.Add(go = Copy(prefab));
-        Transform t = go.transform;
-        t.parent = transform;
-        if (at)
+        foreach (GameObject go in pool)
         {
-            t.position = at.position;
-            t.rotation = at.rotation;
+            if (!go || go.activeSelf) continue;
+            Transform t = go.transform;
+            t.parent = transform;
+            if (at)
+            {
+                t.position = at.position;
+                t.rotation = at.rotation;
+            }
+            go.SetActive(true);
+            State_Controller sc = go.GetComponent<State_Controller>();
+            if (sc) sc.Reset();
+            return go;
         }
-        go.SetActive(true);
-        State_Controller sc = go.GetComponent<State_Controller>();
-        if (sc) sc.Reset();
-        return go;
+        pool.Add(Copy(prefab));
+        return Take(prefab, at);
     }
 
     // A copy wakes (Awake, OnEnable) when made, as a pool's copies do, then waits switched off.
