@@ -154,7 +154,6 @@ public class Charlie_SM : StateMachine<Charlie_SC>
         {
             sc.Params.F2 = 0f;
             sc.Params.P3 = 1;
-            sc.Hitdirection = Vector3.zero;
             Force_Change_State((byte)STATES.DEAD);
             return;
         }
