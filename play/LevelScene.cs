@@ -188,7 +188,7 @@ public static class LevelScene
             t.NewFogOffset = 2f;
             t.NewFogScale = 0.1f;
             t.NewSH9Scale = 0.4f;
-            t.NewFogToAmbient = new Color(0.1f, 0.1f, 0.15f, 1f);
+            t.NewFogToAmbient = new Color(2f, 2f, 1.5f, 1f);
             t.AlternateMusic = true;
         });
     }

@@ -844,8 +844,9 @@ public class Charlie_SC : State_Controller {
 		
 		// if the player stops to attack, stop
 		if (!CTRL_Attack()|| !Game_SC.GameplayOn) {
-			// The state switches, but this update still finishes the frame.
+			// The state switches and the beam is off, so nothing of it is updated this frame.
 			Change_State((byte)Charlie_SM.STATES.RUN);
+			return;
 		}
 			
 		// keep aiming while attacking
@@ -1049,11 +1050,11 @@ public class Charlie_SC : State_Controller {
 					}, (float t) => {
 						_animation.Stop(Weapons.Guns[Player.SaveGame.WeaponSlots[1]].AttackAnimation);
 					}, 0.1f);
+					}
 
 					AttackState = Attack_State.ENTER;
 
 					isFiring = false;
-					}
 
 				break;
 			case WeaponType.ENERGY:

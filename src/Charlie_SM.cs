@@ -382,9 +382,6 @@ public class Charlie_SM : StateMachine<Charlie_SC>
     private void Ranged_StateExit()
     {
         sc.EndAttackState();
-        // EndAttackState keeps a shot that is under 0.4 s old running; leaving the state ends it.
-        sc.AttackState = Attack_State.ENTER;
-        sc.isFiring = false;
     }
 
     // Movement and the attack pad go on while firing; false when the attack is over.

@@ -43,9 +43,8 @@ public class FogManager : MonoBehaviour
 			Shader.SetGlobalFloat("_fstart", offset);
 			Shader.SetGlobalFloat("_fmult", scale);
 			Shader.SetGlobalFloat("_SH9", SH9);
-			// Here the ambient is fogToAmbient itself, while UpdateFog uses FogColor multiplied by
-			// FogToAmbient.
-			RenderSettings.ambientLight = fogToAmbient;
+			// Ambient light is tinted by the fog colour, as in UpdateFog.
+			RenderSettings.ambientLight = fog * fogToAmbient;
 			
 			if(Camera_SC.instance)
 				Camera_SC.instance.maincamera.backgroundColor = fog;

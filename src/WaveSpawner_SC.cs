@@ -28,7 +28,7 @@ public class WaveSpawner_SC : State_Controller
 	internal bool				didIntro;
 	
 	/// <summary>
-	/// Fixed room for ten living puppets at a time.
+	/// Room for ten living puppets at a time, or for the longest wave.
 	/// </summary>
 	internal Puppet_SC[]		AliveList = new Puppet_SC[10];
 	

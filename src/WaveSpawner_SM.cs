@@ -52,6 +52,8 @@ public class WaveSpawner_SM : Drakkar.StateMachine<WaveSpawner_SC>
 		{
 			sc._intro = intro.GetComponent<IntroCamera>();
 		}
+		// AliveList is indexed by position in the wave, so it is made as long as the longest wave.
+		foreach (SpawnWave wave in sc.WaveList) if (wave.Wave.Length > sc.AliveList.Length) sc.AliveList = new Puppet_SC[wave.Wave.Length];
 	}
 
 	void On_StateEnter ()
@@ -99,8 +101,6 @@ public class WaveSpawner_SM : Drakkar.StateMachine<WaveSpawner_SC>
 				if(D_MainSpawner.SubSpawner[0].Spawn(EnemyPrefabs.Prefabs[sc.WaveList[sc.ListStep].Wave[sc.WaveList[sc.ListStep].step]], sp))
 				{
 					sc._gameObject.SetActive(true);
-					// AliveList is indexed by position in the wave, so it must be at least as long
-					// as the longest wave.
 					sc.AliveList[sc.WaveList[sc.ListStep].step] = D_MainSpawner.SubSpawner[0].sc as Puppet_SC;				
 					(D_MainSpawner.SubSpawner[0].sc as Puppet_SC).WakeUp();
 					// Reparented next to the spawner so the enemy does not move with the spawner's
@@ -109,15 +109,14 @@ public class WaveSpawner_SM : Drakkar.StateMachine<WaveSpawner_SC>
 					(D_MainSpawner.SubSpawner[0].sc as Puppet_SC).Properties.ResetEnergy();
 					
 					sc.WaveList[sc.ListStep].step++;
-					
-					// Re-entering ON after SpawnFrequency spawns the next enemy; a failed spawn
-					// sets no timer, so spawning stops for this wave.
-					Set_Timer(sc.WaveList[sc.ListStep].SpawnFrequency, new Drakkar.StateMachine.Caller(()=>{Force_Change_State((byte)STATES.ON);}));
 				}
 				else
 				{
 					Drakkar.DDebug.Log("problema con lo spawn dei nemici!");
 				}
+				// Re-entering ON after SpawnFrequency spawns the next enemy, or tries a failed
+				// spawn again.
+				Set_Timer(sc.WaveList[sc.ListStep].SpawnFrequency, new Drakkar.StateMachine.Caller(()=>{Force_Change_State((byte)STATES.ON);}));
 				
 				// The intro plays once per spawner, either at the first spawn or at the first wave
 				// flagged for it.
@@ -152,7 +151,7 @@ public class WaveSpawner_SM : Drakkar.StateMachine<WaveSpawner_SC>
 				
 			case GAMEMODE.SURVIVAL:
 				// survival uses only the last enemy list many times
-				sc.ListStep = (sc.WaveList.Length-1) - Random.Range(0,sc.SurvivalMaxRepeat);
+				sc.ListStep = (sc.WaveList.Length-1) - Random.Range(0,Mathf.Min(sc.SurvivalMaxRepeat,sc.WaveList.Length));
 				
 				Force_Change_State((byte)STATES.ON);
 				break;

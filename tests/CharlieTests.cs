@@ -115,6 +115,10 @@ public class CharlieTests
         Assert.True(Play.Energy(Puppet("WEREWOLF").Properties) < 30f);
         Play.Run("release");
         Assert.Equal(Charlie_SM.STATES.RUN, HeroState);
+        // A shot let go at once still ends the attack, so the blade strikes next.
+        DrakkarJoypad.Controls_Shown = true;
+        Play.Run("msg Game Add_Bat", "pad", "pad look 1 0", "frames 5", "pad look 0 0", "pad X");
+        Assert.Equal(Charlie_SM.STATES.MELEE, HeroState);
 
         Play.Start("Level 4");
         Play.Run("frames 10", "walk ENERGY_SHOCK", "frames 20", "touch 1000 300", "drag 1100 300", "frames 30");

@@ -227,11 +227,12 @@ public class LevelObjectTests
     {
         Play.Start("Level 1");
         WaveSpawner_SC waves = Get<WaveSpawner_SC>("WaveSpawner");
-        // The first wave as long as the second: its dead must not count for the next one.
-        waves.WaveList[0].Wave = waves.WaveList[1].Wave;
+        // A first wave of twelve, longer than the second: its dead must not count for the next one.
+        waves.WaveList[0].Wave = Enumerable.Repeat(waves.WaveList[1].Wave[0], 12).ToArray();
+        waves.WaveList[0].SpawnFrequency = 0.1f;
         Play.Run("frames 5", "msg WaveSpawner on", "frames 80");
         Puppet_SC last = null;
-        Assert.Equal(6, KillWaves(waves, 300, ref last));
+        Assert.Equal(15, KillWaves(waves, 300, ref last));
         Play.Run("frames 32");
     }
 

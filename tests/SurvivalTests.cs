@@ -69,8 +69,9 @@ public class SurvivalTests
     {
         Fight();
         WaveSpawner_SC arena = GameObject.Find("WaveSpawner").GetComponent<WaveSpawner_SC>();
-        arena.WaveList = arena.WaveList.Take(2).ToArray();
-        arena.SurvivalMaxRepeat = 1;
+        // One wave, fewer than the three it may repeat from.
+        arena.WaveList = arena.WaveList.Take(1).ToArray();
+        Random.seed = 1;
         for (int i = 0; i < 40 && Player.Wave < 4; i++) { KillAll(); Play.Run("frames 15"); }
         Assert.Equal(4, Player.Wave);
         Assert.Contains("WaveSpawner WaveSpawner_SM ON", Play.Run("frames 45", "state"));
