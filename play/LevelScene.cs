@@ -51,8 +51,8 @@ public static class LevelScene
 
     // The scene's shared prefabs, made first by Kit.
     static GameObject hitFx, cutFlash, fragFx, freezeOn, freezeOff, freezeFrag, explosion, blast, missile, coin, health, ray, rayEnd;
-    // The ragdolls (the spawner's named prefabs too) and each enemy type's death: ragdoll, upper and lower piece.
-    static readonly List<GameObject> ragdolls = new List<GameObject>();
+    // The spawner's named prefabs (ragdolls, FX, cameras, pickups) and each enemy type's death: ragdoll, upper and lower piece.
+    static readonly List<GameObject> spawnerPrefabs = new List<GameObject>();
     static readonly Dictionary<PUPPET_TYPE, GameObject[]> deaths = new Dictionary<PUPPET_TYPE, GameObject[]>();
 
     public static void Build(string sceneName)
@@ -275,14 +275,14 @@ public static class LevelScene
         Clips(bt, Clip("BulletT1", 1.5f), Clip("BulletT2", 1.5f), Clip("BulletT3", 1.5f));
         With<BulletTimeCamera>(bt, b => b.localCamera = bt.GetComponent<Camera>());
         // Ragdolls are not [Spawnable] fields, so they are listed here too.
-        ragdolls.AddRange(new[] { bt, Fx("CharlieSpawn"), hitFx, Fx("HitCut"), Fx("HitGun"), cutFlash, fragFx, explosion, blast, health });
-        With<D_MainSpawner>(Make("Spawner"), s => s.Prefabs = ragdolls.ToArray());
+        spawnerPrefabs.AddRange(new[] { bt, Fx("CharlieSpawn"), hitFx, Fx("HitCut"), Fx("HitGun"), cutFlash, fragFx, explosion, blast, health });
+        With<D_MainSpawner>(Make("Spawner"), s => s.Prefabs = spawnerPrefabs.ToArray());
     }
 
     /// <summary>The shared prefabs the hero, the puppets and the boss point to.</summary>
     static void Kit()
     {
-        ragdolls.Clear();
+        spawnerPrefabs.Clear();
         deaths.Clear();
         hitFx = Fx("Hit");
         cutFlash = Fx("CutFlash");
@@ -343,7 +343,7 @@ public static class LevelScene
                 Jumps = Sounds("Jump"), Hits = Sounds("Ouch"), Deaths = Sounds("Death"), Falls = Sounds("Fall"),
             };
         });
-        ragdolls.Add(go.GetComponent<Charlie_SC>().DeathConfig.RagDollType);
+        spawnerPrefabs.Add(go.GetComponent<Charlie_SC>().DeathConfig.RagDollType);
     }
 
     /// <summary>The hero's arsenal, one entry per item of the save's lists.</summary>
@@ -362,7 +362,7 @@ public static class LevelScene
         };
         for (int i = 0; i < melee.Length; i++)
         {
-            GameObject blade = WeaponObject(melee[i], null, i == 0 ? DAMAGE_TYPE.BLUNT : DAMAGE_TYPE.CUT, 10 + 5 * i, null);
+            GameObject blade = WeaponObject(melee[i], null, i == Game_SC.WEAPONS.BASEBALLBAT ? DAMAGE_TYPE.BLUNT : DAMAGE_TYPE.CUT, 10 + 5 * i, null);
             Engine.Prefab(blade);
             w.Weapons[i] = new WeaponConfig { Prefab = blade, SpriteFrame = i, IdleAnimation = "Idle", RunAnimation = "Run" };
         }
@@ -375,9 +375,9 @@ public static class LevelScene
                 SpriteFrame = 8 + i,
                 RightHand = Hand(guns[i] + "R"),
                 // The uzi is held in both hands.
-                LeftHand = i == 1 ? Hand(guns[i] + "L") : null,
-                Trail = i == 3 ? null : Prefab(guns[i] + "Trail", typeof(LineRenderer)),
-                SpawnableBullet = i == 3 ? Missile(guns[i] + "Rocket", 15f, blast) : null,
+                LeftHand = i == Game_SC.GUNS.UZI ? Hand(guns[i] + "L") : null,
+                Trail = i == Game_SC.GUNS.BAZOOKA ? null : Prefab(guns[i] + "Trail", typeof(LineRenderer)),
+                SpawnableBullet = i == Game_SC.GUNS.BAZOOKA ? Missile(guns[i] + "Rocket", 15f, blast) : null,
                 FireFX = Fx(guns[i] + "Flash"),
                 ShotSound = Sounds(guns[i] + "Shot"),
             };
@@ -397,11 +397,10 @@ public static class LevelScene
             With<TrapLimiter>(Shape("Mesh", trap.transform, Vector3.zero).gameObject);
             // The vampire bomb's kill leaves a heart.
             With<Weapon>(trap, k => { k.damage = new Damage { BaseDamage = 25, Vampire = (TRAPS)i == TRAPS.VampireBomb }; k.ActiveAtStart = true; });
-            int n = i;
             With<Trap>(trap, k =>
             {
-                k.Timed = timedTraps[n];
-                k.Instant = traps[n];
+                k.Timed = timedTraps[i];
+                k.Instant = traps[i];
                 k.IdleAnim = "TrapIdle";
                 k.ActivationAnim = "TrapActivate";
                 k.weaponComponent = trap.GetComponent<Weapon>();
@@ -471,7 +470,7 @@ public static class LevelScene
         if (!deaths.TryGetValue(type, out death))
         {
             deaths[type] = death = new[] { Ragdoll(type + "Ragdoll", true), Ragdoll(type + "Upper", true), Ragdoll(type + "Lower", true) };
-            ragdolls.Add(death[0]);
+            spawnerPrefabs.Add(death[0]);
         }
         With<Puppet_SC>(go, p =>
         {

@@ -13,7 +13,7 @@ public class BossPart_SM : Drakkar.StateMachine<BossPart_SC>
     private void Awake()
     {
         // Builds the machine with one state and enters the state set in the inspector.
-        Init_StateMachine((byte) 1, (byte) InitialState);
+        Init_StateMachine((byte)STATES.NUM_STATES, (byte) InitialState);
     }
 
     protected override void Setup_States()
@@ -37,19 +37,19 @@ public class BossPart_SM : Drakkar.StateMachine<BossPart_SC>
     {
         if (!sc.canBeHarmed) return;
 
-        // A P1 of 4 never harms a part, and it skips the flash and the sound too.
-        if (sc.Params.P1 == 4) return;
+        // A FIRE hit never harms a part, and it skips the flash and the sound too.
+        if (sc.Params.P1 == (int)DAMAGE_TYPE.FIRE) return;
 
         sc._skin.SetSkin("Hit");
         sc.whiteFlashTime = 0.1f;
 
         // A frozen part takes 30% more from this hit, e.g. an F1 of 10 becomes 13.
-        if (sc.frozen) sc.Params.F1 *= 1.3f;
+        if (sc.frozen) sc.Params.F1 *= Charlie_SC.FREEZE_DAMAGE;
         if (sc.HitSound)
             sc.Audio.AddSound(sc.HitSound);
 
-        // P1 of 3 or more is treated as damage per second, so it is scaled by the frame time.
-        if (sc.Params.P1 >= 3)
+        // ENERGY and FIRE are treated as damage per second, so it is scaled by the frame time.
+        if (sc.Params.P1 >= (int)DAMAGE_TYPE.ENERGY)
             sc.Properties.ApplyDamage(sc.Params.F1 * Time.deltaTime);
         else sc.Properties.ApplyDamage(sc.Params.F1);
 

@@ -62,7 +62,7 @@ public class Breakable_SM : Drakkar.StateMachine<Breakable_SC>
 
     private void Awake()
     {
-        Init_StateMachine(1, (byte) InitialState);
+        Init_StateMachine((byte)STATES.NUM_STATES, (byte) InitialState);
     }
 
     protected override void Setup_States()
@@ -81,8 +81,8 @@ public class Breakable_SM : Drakkar.StateMachine<Breakable_SC>
 
         int i = 0;
 
-        // P1 of 3 is damage per second, so it is scaled by the frame time.
-        if (sc.Params.P1 == 3)
+        // ENERGY is damage per second, so it is scaled by the frame time.
+        if (sc.Params.P1 == (int)DAMAGE_TYPE.ENERGY)
             sc.Properties.ApplyDamage(sc.Params.F1 * Time.deltaTime);
         else sc.Properties.ApplyDamage(sc.Params.F1);
 
@@ -118,7 +118,7 @@ public class Breakable_SM : Drakkar.StateMachine<Breakable_SC>
         else
         {
             if (sc.HitFX)
-                if (sc.Params.P1 != 3)
+                if (sc.Params.P1 != (int)DAMAGE_TYPE.ENERGY)
                 {
                     D_MainSpawner.spawn(sc.HitFX, sc.FxSpot);
                     Rumbler.Play_Rumble(sc, sc.RumbleTarget, 0.1f, 0.1f);

@@ -239,7 +239,7 @@ public class Camera_SM : StateMachine<Camera_SC>
         Tweener.LerpTransform(sc, sc._transform, Charlie_SC.instance._transform, true, sc.Config.CinematicTransitionTime, sc.Config.CinematicTransition, false, false);
 
         // Goes back to LastMode once the tween time has passed.
-        Set_Timer_ChangeState(sc.Config.CinematicTransitionTime + 0f, sc.LastMode);
+        Set_Timer_ChangeState(sc.Config.CinematicTransitionTime, sc.LastMode);
     }
 
     //----

@@ -693,7 +693,7 @@ public class Charlie_SC : State_Controller {
 	        if (AttackScale > .9f)
 	        {
 	            joy.Normalize();
-	            AttackDir = Mathf.Atan2(joy.x, -joy.y) * 180f / 3.1415927f;
+	            AttackDir = Mathf.Atan2(joy.x, -joy.y) * 180f / Mathf.PI;
 
 	            // attack true
 	            Attacking = true;
@@ -1212,7 +1212,7 @@ public class Charlie_SC : State_Controller {
 	public void GUI_Control () {
 	
 	// don't control anything while hiding/reopening the GUI
-	if (Game_SC.instance.current_state != 1) return;
+	if (Game_SC.instance.current_state != (byte)Game_SM.STATES.RUN) return;
 
 	// don't control while a trap can't be dropped
 	if (!CanControlGUI) return;

@@ -17,7 +17,6 @@ public class Charlie_SM : StateMachine<Charlie_SC>
         GUN,
         ENERGY,
         HIT,
-        // Puppet_SM compares the hero's state with the literal 14 ("handled like a dead player").
         DEAD = 14,
         // NUM_STATES sizes the state table, so it must stay last.
         NUM_STATES
@@ -559,7 +558,7 @@ public class Charlie_SM : StateMachine<Charlie_SC>
             sc.Hitdirection *= sc.Params.F2;
         }
 
-        bool continuous = sc.Params.P1 >= 3;
+        bool continuous = sc.Params.P1 >= (int)DAMAGE_TYPE.ENERGY;
         sc.Properties.ApplyDamage(continuous ? sc.Params.F1 * Time.deltaTime : sc.Params.F1);
         // The hit's effect at the hit spot, as the puppets show it (fire burns for a second).
         sc.Properties.HitVFX((DAMAGE_TYPE)sc.Params.P1);

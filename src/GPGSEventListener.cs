@@ -120,7 +120,7 @@ public class GPGSEventListener : MonoBehaviour
 			// Built once: maps each of the first 60 Achievements.GiD ids to its index; a duplicate
 			// id would throw on Add.
 			Player.GiDConv = new Dictionary<string, int>();
-			for(int j = 0; j < 60; j++)
+			for(int j = 0; j < (int)ACHIEVEMENTS.ACHIEVEMENT_NUM; j++)
 			{
 				Player.GiDConv.Add(Achievements.GiD[j], j);
 			}

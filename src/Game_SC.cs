@@ -409,7 +409,7 @@ public class Game_SC : State_Controller  {
         || DrakkarInput.GetBack()
         || DrakkarInput.Button(s_Pause)
         )
-        {State_Machine.Change_State(2);}
+        {State_Machine.Change_State((byte)Game_SM.STATES.PAUSE);}
         
   }
   #endregion
@@ -425,7 +425,7 @@ public class Game_SC : State_Controller  {
         {
             // Only a suspend during play pauses and silences the game. The resume branch has no
             // such guard: the "pause" sent here has left RUN by the time the game comes back.
-            if (current_state != 1) return;
+            if (current_state != (byte)Game_SM.STATES.RUN) return;
             Get_Msg("pause", this);
             
             // Audio is only muted or restored after the first second since startup.

@@ -164,7 +164,7 @@ public class Game_SM : StateMachine<Game_SC> {
 		sc.bulletTime = true;
 		// fixedDeltaTime falls with timeScale so physics keeps stepping smoothly in slow motion;
 		// sc.fixedTime, captured in FirstBoot, is the value restored afterwards.
-		Time.timeScale = 0.2f;
+		Time.timeScale = Game_SC.BULLET_TIME_SCALE;
 		Time.fixedDeltaTime = 0.003f;
 		
 		Charlie_SC.instance._rootMove.MoveScale = 0;
@@ -219,7 +219,7 @@ public class Game_SM : StateMachine<Game_SC> {
 	}
 	
 	void MSG_Coin(){
-		sc.coinPulse = 0.5f;
+		sc.coinPulse = Game_SC.ICONS_PULSE_SIZE;
 		Player.SaveGame.Coins ++;
 		Player.Notify_Coin();
 		sc._audioM.AddSound(sc.Sounds.Coin, 1);
@@ -227,9 +227,9 @@ public class Game_SM : StateMachine<Game_SC> {
 	}
 	void MSG_Health(){
 		Player.Notify_Heart();
-		sc.healthPulse = 0.5f;
+		sc.healthPulse = Game_SC.ICONS_PULSE_SIZE;
 		// Each heart adds 50 energy, capped at 100: 70 becomes 100, not 120.
-		Charlie_SC.instance.Properties.CurrentEnergy = Mathf.Clamp(Charlie_SC.instance.Properties.CurrentEnergy + 50, 0.0f, 100.0f);
+		Charlie_SC.instance.Properties.CurrentEnergy = Mathf.Clamp(Charlie_SC.instance.Properties.CurrentEnergy + Game_SC.HEALTH_BONUS_HEALING, 0.0f, 100.0f);
 		sc._audioM.AddSound(sc.Sounds.Health, 1);
 	}
 	void MSG_Gun(){
@@ -562,7 +562,7 @@ public class Game_SM : StateMachine<Game_SC> {
 		sc.s_UseKey = D_DrakkarGUI.MainGUI.GetSprite("UseKey");
 		// GetSprite calls take these names and need matching sprites in the GUI assets; the
 		// lookups run once here, and later code uses the cached fields.
-		sc.g_Pause = D_DrakkarGUI.Table["Pause_GUI"] as DrakkarGUI;
+		sc.g_Pause = D_DrakkarGUI.Table["Pause_GUI"];
 		sc.s_LS = D_DrakkarGUI.MainGUI.GetSprite("LS");
 		sc.s_RS = D_DrakkarGUI.MainGUI.GetSprite("RS");
 		sc.s_RB = D_DrakkarGUI.MainGUI.GetSprite("RB");
@@ -573,12 +573,12 @@ public class Game_SM : StateMachine<Game_SC> {
     	sc.s_B = D_DrakkarGUI.MainGUI.GetSprite("B");
 		// Four pause buttons starting at "Achie"; CurrentElement 3 is the selection set again
 		// every time the pause menu opens.
-		sc.Pause.AssumeSprites((D_DrakkarGUI.Table["Pause_GUI"] as DrakkarGUI).GetSpriteArray("Achie", 4));
+		sc.Pause.AssumeSprites(D_DrakkarGUI.Table["Pause_GUI"].GetSpriteArray("Achie", 4));
 		sc.Pause.SetSound(sc._audioM, sc.Sounds.GUIButton);
 		sc.Pause.WrapSelection = true;
 		sc.Pause.CurrentElement = 3;
 		
-		sc.SurvivalResume.AssumeSprites((D_DrakkarGUI.Table["Survival_GUI"] as DrakkarGUI).GetSpriteArray("Retry", 2));
+		sc.SurvivalResume.AssumeSprites(D_DrakkarGUI.Table["Survival_GUI"].GetSpriteArray("Retry", 2));
 		sc.SurvivalResume.SetSound(sc._audioM, sc.Sounds.GUIButton);
 		sc.SurvivalResume.WrapSelection = false;
 		sc.SurvivalResume.CurrentElement = 0;
@@ -801,17 +801,17 @@ public class Game_SM : StateMachine<Game_SC> {
 		}
 		
 		
-		total *= 100;
+		total *= Game_SC.WAVESPOINT;
 		
 		values = total.ToString() + "\n";
-		values += (Player.Frags * 80).ToString() + "\n";
-		values += (Player.Cuts * 50).ToString() + "\n";
-		values += (Player.MaxCombo * 150).ToString();
+		values += (Player.Frags * Game_SC.FRAGPOINT).ToString() + "\n";
+		values += (Player.Cuts * Game_SC.CUTPOINT).ToString() + "\n";
+		values += (Player.MaxCombo * Game_SC.MAXCOMBOPOINT).ToString();
 		
 		// The world multiplier applies to the whole sum, including the wave part already shown
 		// unmultiplied above. Example: wave 4, 3 frags, 2 cuts, max combo 5 gives 1000+240+100+750
 		// = 2090, doubled to 4180 with a multiplier of 2.
-		total += Player.Frags * 80 + Player.Cuts * 50 + Player.MaxCombo * 150;
+		total += Player.Frags * Game_SC.FRAGPOINT + Player.Cuts * Game_SC.CUTPOINT + Player.MaxCombo * Game_SC.MAXCOMBOPOINT;
 		total *= Game_SC.WorldMultipliers[Player.SaveGame.WorldSelected];
 		D_DrakkarGUI.SPRITE("Values").SetText(values);
 		D_DrakkarGUI.SPRITE("Total").SetText(total.ToString());

@@ -58,7 +58,7 @@ public class Hazard_SM : StateMachine<Hazard_SC>
 
         if (sc.Activation == Hazard_Activation.Always_Active)
         {
-            // A timed hazard starts ACTIVE at boot; a one-shot activation sound is suppressed for
+            // An always-active hazard starts ACTIVE at boot; a one-shot activation sound is suppressed for
             // that first entry, while a looping one still plays.
             if (sc.ActivateSound.Clip != null
                 && sc.ActivateSound.Loop == false

@@ -121,10 +121,10 @@ public partial class MainMenu_SM : StateMachine<MainMenu_SC>
 	{
         Player.GameMode = GAMEMODE.NORMAL;
 
-		// menu == 1 makes the main menu jump straight to level select, and LEVELS resets it to 0.
+		// menu == LEVEL_SELECT makes the main menu jump straight to level select, and LEVELS resets it to 0.
 		// Force_Change_State is used because a plain change from inside an ENTER handler may not
 		// take effect.
-		if (MainMenu_SC.menu == 1) 
+		if (MainMenu_SC.menu == (int)MainMenu_SC.MENU_STATE.LEVEL_SELECT) 
 		{
 			Force_Change_State((byte)STATES.LEVELS);
 			return;
@@ -338,8 +338,8 @@ public partial class MainMenu_SM : StateMachine<MainMenu_SC>
 	}
 	void SetHardDifficulty(int x)
 	{
-		// The hard marker shows only when the stored difficulty for that level is 2.
-		sc.LevelDifficulty[x].SetEnable(Player.SaveGame.LevelsDifficulty[x + Player.SaveGame.WorldSelected * 10] == 2 ? true : false);
+		// The hard marker shows only when the stored difficulty for that level is HARD.
+		sc.LevelDifficulty[x].SetEnable(Player.SaveGame.LevelsDifficulty[x + Player.SaveGame.WorldSelected * 10] == (byte)DIFFICULTY.HARD);
 	}
 	void Levels_StateUpdate()
 	{

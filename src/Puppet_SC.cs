@@ -65,10 +65,10 @@ public class Puppet_SC : State_Controller
 	{
 		Player.Notify_EnemyType (Type);
 		Player.Notify_Kill ();
-		GameObject rds = D_MainSpawner.SubSpawner [0].Spawn (DeathConfig.RagDollType, _transform);
-		if (rds)
+		GameObject ragdoll = D_MainSpawner.SubSpawner [0].Spawn (DeathConfig.RagDollType, _transform);
+		if (ragdoll)
 		{
-			ragdollHelper = rds.GetComponent<RagdollHelper> ();
+			ragdollHelper = ragdoll.GetComponent<RagdollHelper> ();
 			ragdollHelper._transform.localScale = _transform.localScale;
 
 			if (Params.F2 > 0)

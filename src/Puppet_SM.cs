@@ -198,12 +198,12 @@ public class Puppet_SM:StateMachine<Puppet_SC>
 	/// </summary>
 	private void MSG_Hit()
     {
-        // Zero by default, so a frozen hit, or a hit with no source or P1 of 3, pushes no
+        // Zero by default, so a frozen hit, or a hit with no source or an ENERGY hit, pushes no
         // horizontal knockback.
         sc.Hitdirection = Vector3.zero;
         
         if(!sc.frozen){
-            if(sc.Params.O1 != null && sc.Params.P1 != 3)
+            if(sc.Params.O1 != null && sc.Params.P1 != (int)DAMAGE_TYPE.ENERGY)
             {
                 sc.Hitdirection = (sc.Params.O1 as Transform).position - sc._transform.position;
                 sc._rootMove.SetOrientation(Mathf.Atan2(sc.Hitdirection.x,sc.Hitdirection.z) * Mathf.Rad2Deg) ;
@@ -224,14 +224,14 @@ public class Puppet_SM:StateMachine<Puppet_SC>
         {
             // Applied after the combo multiplier: frozen targets take 30% more, e.g. 10 damage at
             // 1.0 combo becomes 13.
-            sc.Params.F1*=1.3f;
+            sc.Params.F1*=Charlie_SC.FREEZE_DAMAGE;
         }
         
         bool knocked;
         
-        // Types from 3 up count as continuous damage, scaled by frame time, and never knock back;
+        // ENERGY and FIRE count as continuous damage, scaled by frame time, and never knock back;
         // e.g. 50 per second at 0.02 s deals 1.
-        if(sc.Params.P1 >= 3)
+        if(sc.Params.P1 >= (int)DAMAGE_TYPE.ENERGY)
         {
             sc.Properties.ApplyDamage(sc.Params.F1 * Time.deltaTime);
             knocked = false;
@@ -429,9 +429,9 @@ public class Puppet_SM:StateMachine<Puppet_SC>
             return;
         }
         
-        // Charlie's state 14 is handled like a dead player: the puppet goes back to IDLE rather
+        // Charlie's DEAD state is handled like a dead player: the puppet goes back to IDLE rather
         // than attack.
-        if(!Charlie_SC.instance.Properties.IsDead() && Charlie_SC.instance.current_state != 14){
+        if(!Charlie_SC.instance.Properties.IsDead() && Charlie_SC.instance.current_state != (byte)Charlie_SM.STATES.DEAD){
             Change_State ((byte)STATES.ATTACK_WEAPON);
         }else{
             Change_State ((byte)STATES.IDLE);
@@ -771,8 +771,8 @@ public class Puppet_SM:StateMachine<Puppet_SC>
             sc._audioM.PlayRandomSound(sc.Sounds.Attack,0);
         }
         
-        Vector3 norm = (Charlie_SC.instance._transform.position - sc._transform.position);
-        sc._rootMove.SetOrientation (Mathf.Atan2(norm.x,norm.z) * Mathf.Rad2Deg);
+        Vector3 toPlayer = Charlie_SC.instance._transform.position - sc._transform.position;
+        sc._rootMove.SetOrientation (Mathf.Atan2(toPlayer.x,toPlayer.z) * Mathf.Rad2Deg);
         
         if(sc.AttackConfig.RangedAttack)
         {
@@ -859,7 +859,7 @@ public class Puppet_SM:StateMachine<Puppet_SC>
         // Speeds are backed up before zeroing so EXIT can restore them.
         sc._animConfig.BackupStatesSpeed();
         sc._animConfig.SetStatesSpeed(0.0f);
-        Set_Timer(10.0f);
+        Set_Timer(Charlie_SC.FREEZE_TIME);
         
         sc.Properties.PlayIce();
         

@@ -41,14 +41,14 @@ public class Resume_SC : State_Controller {
 	}
 	
     /// <summary>
-    /// Remembers which controller opened the screen, then puts its own machine in state 1.
+    /// Remembers which controller opened the screen, then puts its own machine in SHOW.
     /// </summary>
     public static void Show(State_Controller owner)
     {
         instance.parent = owner;
         instance.gui.Show();
         visible = true;
-        instance.State_Machine.Change_State(1);        
+        instance.State_Machine.Change_State((byte)Resume_SM.STATES.SHOW);        
     }
 	
 

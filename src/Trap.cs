@@ -52,7 +52,7 @@ public class Trap : MonoBehaviour
                 Player.FreezeCommand();
                 if (ActivationFX) D_MainSpawner.spawn(ActivationFX, Charlie_SC.instance._transform);
                 Player.ActiveInstant = true;
-                Tweener.DelayCall(Charlie_SC.instance, (t) => { Player.ActiveInstant = false; }, 10f);
+                Tweener.DelayCall(Charlie_SC.instance, (t) => { Player.ActiveInstant = false; }, Charlie_SC.FREEZE_TIME);
                 _gameObject.SetActive(false);
                 break;
             case Instant_Type.AIRSTRIKE:
@@ -72,7 +72,7 @@ public class Trap : MonoBehaviour
 
                 if (ActivationFX) D_MainSpawner.spawn(ActivationFX, Charlie_SC.instance._transform);
                 Player.ActiveInstant = true;
-                Tweener.DelayCall(Charlie_SC.instance, (t) => { Player.ActiveInstant = false; }, 2f);
+                Tweener.DelayCall(Charlie_SC.instance, (t) => { Player.ActiveInstant = false; }, Charlie_SC.AIRSTRIKE_TIME);
                 _gameObject.SetActive(false);
                 break;
             default:

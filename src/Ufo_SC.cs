@@ -381,21 +381,21 @@ public class Ufo_SC : State_Controller
 				}
 				Player.CommandResponses++;
 			} else {
-					foreach (BossPart_SC bsx in LegsController)
+					foreach (BossPart_SC leg in LegsController)
 					{
 						
-						if (bsx.Properties.CurrentEnergy > 0)
+						if (leg.Properties.CurrentEnergy > 0)
 						{
 							if (D_MainSpawner.spawn(Game_SC.instance.AirStrikePrefab))
 							{
 								Bullet b = D_MainSpawner.instance.tr.GetComponent<Bullet>();
-								b.Target = bsx._transform;
-								b.target = bsx._gameObject;
+								b.Target = leg._transform;
+								b.target = leg._gameObject;
 								b.Wielder = Charlie_SC.instance._gameObject;
 								
 								// Each leg gets a strike from its own side, 6 up and 10 out from
 								// the player; an unlisted part keeps the spawn position.
-								switch (bsx.BossPart)
+								switch (leg.BossPart)
 								{
 									case (byte)BossPart_SC.UFO_PARTS.L_LEG:
 										D_MainSpawner.instance.tr.position = 

@@ -148,12 +148,12 @@ public class Ufo_SM : StateMachine<Ufo_SC>
 		sc.whiteFlashTime = 0.1f;
 		
 		if (sc.frozen)									//If she is frozen she takes more damage, because, you know, she is frozen
-			sc.Params.F1 *= 1.3f;
+			sc.Params.F1 *= Charlie_SC.FREEZE_DAMAGE;
 		
 		if (sc.HitSound)								//Hit Sound... Good to hear...
 			sc._audioM.AddSound(sc.HitSound,0);
 		
-		// Weapons at or above HIPER fire continuously, so their damage is scaled by frame time;
+		// Damage types at or above ENERGY fire continuously, so their damage is scaled by frame time;
 		// for example F1 = 50 at 0.02 s per frame gives 1 damage per frame.
 		if (sc.Params.P1 >= (int)DAMAGE_TYPE.ENERGY)						//If the player hits her with the hiper-dull-horrible laser BLAZE...
 			sc.Properties.ApplyDamage(sc.Params.F1 * Time.deltaTime);			//Let's make her extremely sad...
@@ -355,7 +355,7 @@ public class Ufo_SM : StateMachine<Ufo_SC>
 		sc._animConfig.SetStatesSpeed(0);	//Can't move, my feet hurt... Are they cold? of course they are...
 		
 		// The freeze lasts 10 s, then the timer thaws her and leaves 0.5 s before Idle.
-		Set_Timer(10);						//The ice thaws very fast...
+		Set_Timer(Charlie_SC.FREEZE_TIME);						//The ice thaws very fast...
 		
 		sc.Properties.PlayIce();			//Ice message go, go, go...
 		

@@ -24,17 +24,17 @@ public class WaveSpawner_SM : Drakkar.StateMachine<WaveSpawner_SC>
 	protected override void Setup_States()
 	{
 		// -- default
-		Set_Event((Drakkar.SM_MACHINE_EVENT)Drakkar.SM_MACHINE_EVENT.FIRST_BOOT,	new Drakkar.StateMachine.Caller(FirstBoot));
+		Set_Event(Drakkar.SM_MACHINE_EVENT.FIRST_BOOT,	new Drakkar.StateMachine.Caller(FirstBoot));
 		Register_Msg("on",	new Drakkar.StateMachine.Caller(MSG_On));
 		Register_Msg("off",   new Drakkar.StateMachine.Caller(()=>{Change_State((byte)STATES.OFF);}));
 		
 		// -- single states
 		Edit_State((byte)STATES.OFF);
-		Set_State_Event((Drakkar.SM_STATE_EVENT)Drakkar.SM_STATE_EVENT.ENTER,		new Drakkar.StateMachine.Caller(Off_StateEnter));
+		Set_State_Event(Drakkar.SM_STATE_EVENT.ENTER,		new Drakkar.StateMachine.Caller(Off_StateEnter));
 
 		Edit_State((byte)STATES.ON);
-		Set_State_Event((Drakkar.SM_STATE_EVENT)Drakkar.SM_STATE_EVENT.ENTER,		new Drakkar.StateMachine.Caller(On_StateEnter));
-		Set_State_Event((Drakkar.SM_STATE_EVENT)Drakkar.SM_STATE_EVENT.UPDATE,		new Drakkar.StateMachine.Caller(On_StateUpdate));
+		Set_State_Event(Drakkar.SM_STATE_EVENT.ENTER,		new Drakkar.StateMachine.Caller(On_StateEnter));
+		Set_State_Event(Drakkar.SM_STATE_EVENT.UPDATE,		new Drakkar.StateMachine.Caller(On_StateUpdate));
 	}
 
 	void MSG_On ()

@@ -3,13 +3,13 @@ using Drakkar;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The hero's jobs, played through the level scenes of play/ (issue 8).</summary>
+/// <summary>What the hero does, played through the level scenes of play/.</summary>
 [Collection("Engine")]
 public class CharlieTests
 {
     static Charlie_SC Hero => Charlie_SC.instance;
 
-    static WeaponType Weapon() => (WeaponType)Play.Field<object>(Hero.Weapons, "CurrentWeaponType");
+    static WeaponType Weapon() => Play.Field<WeaponType>(Hero.Weapons, "CurrentWeaponType");
 
     static Charlie_SM.STATES HeroState => (Charlie_SM.STATES)Hero.current_state;
 
@@ -95,7 +95,7 @@ public class CharlieTests
             Play.Run("touch 200 200", "drag 300 200", "release", "tap Cut", "tap Cut");
             for (int f = 0; f < 30; f++)
             {
-                chained |= (string)Play.Field<object>(Hero, "lastAttackAnim") == "Att2";
+                chained |= Play.Field<string>(Hero, "lastAttackAnim") == "Att2";
                 Play.Run("frames 1");
             }
         }
@@ -111,7 +111,7 @@ public class CharlieTests
         Assert.Equal(WeaponType.GUN, Weapon());
         Play.Run("touch 1000 300", "drag 1100 300", "frames 30");
         Assert.Equal(Charlie_SM.STATES.GUN, HeroState);
-        Assert.InRange(Player.SaveGame.GunsInfo[0].Ammo, 20f, 28f);
+        Assert.InRange(Player.SaveGame.GunsInfo[Game_SC.GUNS.PISTOL].Ammo, 20f, 28f);
         Assert.True(Play.Energy(Puppet("WEREWOLF").Properties) < 30f);
         Play.Run("release");
         Assert.Equal(Charlie_SM.STATES.RUN, HeroState);
@@ -123,7 +123,7 @@ public class CharlieTests
         Play.Start("Level 4");
         Play.Run("frames 10", "walk ENERGY_SHOCK", "frames 20", "touch 1000 300", "drag 1100 300", "frames 30");
         Assert.Equal(Charlie_SM.STATES.ENERGY, HeroState);
-        Assert.InRange(Player.SaveGame.EnergyInfo[0].Ammo, 98f, 99.9f);
+        Assert.InRange(Player.SaveGame.EnergyInfo[Game_SC.ENERGIES.SHOCK].Ammo, 98f, 99.9f);
         Assert.True(Play.Energy(Puppet("WEREWOLF").Properties) < 30f);
         Play.Run("release");
     }
@@ -133,16 +133,16 @@ public class CharlieTests
     {
         Play.Start("Level 3");
         Play.Run("frames 10", "walk LEGHOLD", "frames 20", "tap TrapDrawer");
-        Assert.Equal(2f, Player.SaveGame.TrapsInfo[0].Ammo);
+        Assert.Equal(2f, Player.SaveGame.TrapsInfo[(int)TRAPS.Leghold].Ammo);
         Assert.Equal(1, Player.CurrentTrapsNum);
         Assert.Contains(Object.FindObjectsOfType(typeof(Trap)).Cast<Trap>(), t => t.name.StartsWith("LegholdTrap") && t.gameObject.activeInHierarchy);
 
         // At the limit, or out of ammo, nothing drops.
         Player.CurrentTrapsNum = Charlie_SC.MAX_TRAPS;
         Play.Run("msg Charlie SetTrap");
-        Assert.Equal(2f, Player.SaveGame.TrapsInfo[0].Ammo);
+        Assert.Equal(2f, Player.SaveGame.TrapsInfo[(int)TRAPS.Leghold].Ammo);
         Player.CurrentTrapsNum = 0;
-        Player.SaveGame.TrapsInfo[0].Ammo = 0f;
+        Player.SaveGame.TrapsInfo[(int)TRAPS.Leghold].Ammo = 0f;
         Play.Run("msg Charlie SetTrap");
         Assert.Equal(0, Player.CurrentTrapsNum);
     }

@@ -4,7 +4,7 @@ using Drakkar;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Fights in a story level: weapons, traps, puppets and the hero hit (issue 11).</summary>
+/// <summary>Fights in a story level: weapons, traps, puppets and the hero hit.</summary>
 [Collection("Engine")]
 public class FightTests
 {
@@ -58,10 +58,10 @@ public class FightTests
         Assert.Equal(1, Player.SaveGame.kills);
         Assert.Equal(1, Count("COIN(Clone)"));
 
-        Player.SaveGame.GunsInfo[3].Ammo = 0f;
+        Player.SaveGame.GunsInfo[Game_SC.GUNS.BAZOOKA].Ammo = 0f;
         Play.Run("frames 30", "pad look 1 0", "frames 20");
         Assert.Equal(0, Count("BazookaRocket(Clone)"));
-        Assert.Equal(0f, Player.SaveGame.GunsInfo[3].Ammo);
+        Assert.Equal(0f, Player.SaveGame.GunsInfo[Game_SC.GUNS.BAZOOKA].Ammo);
     }
 
     [Fact]
@@ -76,7 +76,7 @@ public class FightTests
                 "pad stick 1 0", "pad stick 0 0", "frames 5", "pad look 1 0", "frames 15");
             Vector3 to = P("FRANKIE").transform.position + new Vector3(-0.4f, 0f, -0.4f) - Hero.transform.position;
             Assert.Equal(aim > 0, Vector3.Angle(Hero.transform.forward, new Vector3(to.x, 0f, to.z)) < 2f);
-            Assert.True(Player.SaveGame.GunsInfo[0].Ammo < 30f);
+            Assert.True(Player.SaveGame.GunsInfo[Game_SC.GUNS.PISTOL].Ammo < 30f);
             Play.Run("pad look 0 0");
         }
     }
@@ -93,7 +93,7 @@ public class FightTests
         Puppet_SC frankie = P("FRANKIE");
         Assert.InRange(Play.Energy(frankie.Properties), 1f, 39f);
         Assert.True(frankie.Awake);
-        Assert.InRange(Player.SaveGame.EnergyInfo[0].Ammo, 99f, 99.9f);
+        Assert.InRange(Player.SaveGame.EnergyInfo[Game_SC.ENERGIES.SHOCK].Ammo, 99f, 99.9f);
         Play.Run("pad look 0 0", "up JoystickButton5");
         Assert.Equal(0, Count("EnergyRay(Clone)"));
 
@@ -116,7 +116,7 @@ public class FightTests
         Play.Run("walk Tutorial", "frames 90");
         Assert.False(shaolin.gameObject.activeSelf);
         Assert.Equal(1, Count("HEALTH(Clone)"));
-        Assert.Equal(1f, Player.SaveGame.TrapsInfo[4].Ammo);
+        Assert.Equal(1f, Player.SaveGame.TrapsInfo[(int)TRAPS.VampireBomb].Ammo);
         Play.Run("frames 30");
         Assert.Equal(0, Player.CurrentTrapsNum);
     }
@@ -134,7 +134,7 @@ public class FightTests
         Assert.Equal(Puppet_SM.STATES.FROZEN, S(frankie));
         // The puppets of level 8 are gone from the command.
         Assert.Equal(2, Player.CommandResponses);
-        Assert.Equal(2f, Player.SaveGame.TrapsInfo[2].Ammo);
+        Assert.Equal(2f, Player.SaveGame.TrapsInfo[(int)TRAPS.Freeze].Ammo);
         // A frozen puppet caught running stays put, and next to the hero it does not strike; the hero
         // dropped from above it, out of its chase for a while, does not thaw it.
         Vector3 at = wolf.transform.position;
@@ -145,7 +145,7 @@ public class FightTests
         Assert.Equal(energy, Play.Energy(Hero.Properties));
         Assert.True(Vector3.Distance(at, wolf.transform.position) < 0.1f);
         Play.Run("frames 200");
-        Assert.False((bool)Play.Field<object>(wolf, "frozen"));
+        Assert.False(Play.Field<bool>(wolf, "frozen"));
         Assert.NotEqual(Puppet_SM.STATES.FROZEN, S(frankie));
     }
 
@@ -160,7 +160,7 @@ public class FightTests
         Assert.Equal(2, Count("AirStrike(Clone)"));
         Play.Run("frames 40");
         Assert.True(Play.Energy(shaolin.Properties) < 30f && Play.Energy(samurai.Properties) < 40f);
-        Assert.Equal(2f, Player.SaveGame.TrapsInfo[5].Ammo);
+        Assert.Equal(2f, Player.SaveGame.TrapsInfo[(int)TRAPS.AirStrike].Ammo);
     }
 
     [Fact]
@@ -195,7 +195,7 @@ public class FightTests
         Play.Run("walk KEY", "frames 20");
         Hero.Properties.ApplyDamage(Play.Energy(Hero.Properties) - 1f);
         for (int i = 0; i < 50 && Hero.current_state != (byte)Charlie_SM.STATES.DEAD; i++) Play.Run("frames 2");
-        Assert.True(((Drakkar.Sprite)Play.Field<object>(Hero, "s_Hit")).enable);
+        Assert.True(Play.Field<Drakkar.Sprite>(Hero, "s_Hit").enable);
         Assert.Equal(1, Count("CharlieRagdoll(Clone)"));
         Assert.Contains("FOLLOW_CHARLIE_CORPSE", Play.Run("state"));
         Play.Run("frames 100");

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>The scene helpers in the levels (job 31) and the Moga SDK's example scenes (jobs 32, 33).</summary>
+/// <summary>The scene helpers in the levels and the Moga SDK's example scenes.</summary>
 [Collection("Engine")]
 public class HelperTests
 {

@@ -252,7 +252,7 @@ public class LevelObjectTests
 
         Puppet_SC last = null;
         Assert.Equal(5, KillWaves(waves, 300, ref last));
-        Assert.Equal(0.2f, Time.timeScale);
+        Assert.Equal(Game_SC.BULLET_TIME_SCALE, Time.timeScale);
         GameObject cam = Play.Field<GameObject>(Game_SC.instance, "bulletTimeCamera");
         Assert.True(cam.activeSelf);
         Assert.Equal(last.transform.position, cam.transform.position);

@@ -40,8 +40,8 @@ public class PlayerTests : IDisposable
         Player.SaveGame.MaxLevel = 12;
         Player.SaveGame.Difficulty = DIFFICULTY.HARD;
         Player.SaveGame.LevelsPrizes[3] = 1;
-        Player.SaveGame.GunsInfo[2].Possessed = true;
-        Player.SaveGame.GunsInfo[2].Ammo = 30;
+        Player.SaveGame.GunsInfo[Game_SC.GUNS.SHOTGUN].Possessed = true;
+        Player.SaveGame.GunsInfo[Game_SC.GUNS.SHOTGUN].Ammo = 30;
         Player.SurvivalSave.wave[1] = 7;
         // A boss kill's unlock, kept by Save alone (the path the results' Continue takes).
         Player.Notify_BossDefeated();
@@ -54,8 +54,8 @@ public class PlayerTests : IDisposable
         Assert.Equal(DIFFICULTY.HARD, Player.SaveGame.Difficulty);
         Assert.Equal(1, Player.SaveGame.LevelsPrizes[3]);
         Assert.Equal(10, Player.SaveGame.LevelsPrizes[4]);
-        Assert.True(Player.SaveGame.GunsInfo[2].Possessed);
-        Assert.Equal(30f, Player.SaveGame.GunsInfo[2].Ammo);
+        Assert.True(Player.SaveGame.GunsInfo[Game_SC.GUNS.SHOTGUN].Possessed);
+        Assert.Equal(30f, Player.SaveGame.GunsInfo[Game_SC.GUNS.SHOTGUN].Ammo);
         Assert.Equal(7, Player.SurvivalSave.wave[1]);
         Assert.True(Achievements.achievements[(int)ACHIEVEMENTS.boss_1]);
     }

@@ -22,11 +22,8 @@ namespace SpawnerTests
 
         protected override void Setup_States()
         {
-            foreach (string m in new[] { "att", "lost", "ping" })
-            {
-                string msg = m;
+            foreach (string msg in new[] { "att", "lost", "ping" })
                 Register_Msg(msg, () => sc.Got.Add(msg));
-            }
             Register_Msg("go1", () => Change_State(1));
             Edit_State(0);
             Set_State_Event(SM_STATE_EVENT.ENTER, () => sc.Entered++);

@@ -76,8 +76,7 @@ namespace UnityEngine
             foreach (var f in Directory.GetFiles(dir))
             {
                 if (Path.GetFileNameWithoutExtension(f) != name && Path.GetFileName(f) != name) continue;
-                var b = File.ReadAllBytes(f);
-                return new TextAsset { name = name, bytes = b, text = File.ReadAllText(f) };
+                return new TextAsset { name = name, bytes = File.ReadAllBytes(f), text = File.ReadAllText(f) };
             }
             return null;
         }
