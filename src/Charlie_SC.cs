@@ -492,8 +492,8 @@ public class Charlie_SC : State_Controller {
 				// not jitter direction.
 				if (sqrPos > 5f) {
 					PadScale = Mathf.InverseLerp(0,PadBaseSize,pos.magnitude);
-					// 57.29578 is degrees per radian; touch y runs up, as forward does.
-					PadDir = Mathf.Atan2(vv2.x, vv2.y)*57.29578f;
+					// Touch y runs up, as forward does.
+					PadDir = Mathf.Atan2(vv2.x, vv2.y)*Mathf.Rad2Deg;
 					
 					}
 				}
@@ -636,7 +636,7 @@ public class Charlie_SC : State_Controller {
 					// drag direction.
 					if (sqrAtt > 10f) {
 						AttackScale = 1f;
-						AttackDir = Mathf.Atan2(vv2.x,vv2.y)*57.29578f;
+						AttackDir = Mathf.Atan2(vv2.x,vv2.y)*Mathf.Rad2Deg;
 						}
 						
 					return true;
@@ -1094,7 +1094,7 @@ public class Charlie_SC : State_Controller {
 			// +X.
 			if ( Physics.SphereCast( pos,Player.SaveGame.AutoAim,dir,out hit,10f,Weapon.puppetsLayer | Weapon.bossPartLayer )) {
 				v3 = (hit.point-pos).normalized;
-				return Mathf.Atan2(v3.x,v3.z)*57.29578f;
+				return Mathf.Atan2(v3.x,v3.z)*Mathf.Rad2Deg;
 			}
 		}
 		

@@ -368,8 +368,8 @@ public partial class MainMenu_SM : StateMachine<MainMenu_SC>
         D_DrakkarGUI.SPRITE("prev").SetEnableButton(Player.SaveGame.WorldSelected > 0);
         D_DrakkarGUI.SPRITE("L1").SetEnable(DrakkarJoypad.JoyPad && Player.SaveGame.WorldSelected > 0);
         D_DrakkarGUI.SPRITE("L1").SetFrame(DrakkarJoypad.Pro_Controller ? 1 : 0);
-        D_DrakkarGUI.SPRITE("next").SetEnableButton(Player.SaveGame.WorldSelected < 2);
-        D_DrakkarGUI.SPRITE("R1").SetEnable(DrakkarJoypad.JoyPad && Player.SaveGame.WorldSelected < 2);
+        D_DrakkarGUI.SPRITE("next").SetEnableButton(Player.SaveGame.WorldSelected < (int)LEVEL_SELECTED.LARGE_WORLD_THREE);
+        D_DrakkarGUI.SPRITE("R1").SetEnable(DrakkarJoypad.JoyPad && Player.SaveGame.WorldSelected < (int)LEVEL_SELECTED.LARGE_WORLD_THREE);
         D_DrakkarGUI.SPRITE("R1").SetFrame(DrakkarJoypad.Pro_Controller ? 1 : 0);
 
 		if (DrakkarInput.Button(D_DrakkarGUI.SPRITE("next")) 
@@ -510,8 +510,8 @@ public partial class MainMenu_SM : StateMachine<MainMenu_SC>
         D_DrakkarGUI.SPRITE("prev").SetEnableButton(Player.SaveGame.WorldSelected > 0);
         D_DrakkarGUI.SPRITE("L1").SetEnable(DrakkarJoypad.JoyPad && Player.SaveGame.WorldSelected > 0);
         D_DrakkarGUI.SPRITE("L1").SetFrame(DrakkarJoypad.Pro_Controller ? 1 : 0);
-        D_DrakkarGUI.SPRITE("next").SetEnableButton(Player.SaveGame.WorldSelected < 2);
-        D_DrakkarGUI.SPRITE("R1").SetEnable(DrakkarJoypad.JoyPad && Player.SaveGame.WorldSelected < 2);
+        D_DrakkarGUI.SPRITE("next").SetEnableButton(Player.SaveGame.WorldSelected < (int)LEVEL_SELECTED.LARGE_WORLD_THREE);
+        D_DrakkarGUI.SPRITE("R1").SetEnable(DrakkarJoypad.JoyPad && Player.SaveGame.WorldSelected < (int)LEVEL_SELECTED.LARGE_WORLD_THREE);
         D_DrakkarGUI.SPRITE("R1").SetFrame(DrakkarJoypad.Pro_Controller ? 1 : 0);
         
         if (DrakkarInput.Button(D_DrakkarGUI.SPRITE("next")) 
